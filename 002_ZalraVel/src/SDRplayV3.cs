@@ -49,7 +49,7 @@ namespace ZalraVel
 
         int masterInitialised;
 
-        public SDRplayV3(
+        public unsafe SDRplayV3(
             double tunerFrequencyMHz, int samplingRateHz, int decimationFactor, 
             Antenna antennaPort, bool biasTeeEnabled, int lNAState, bool autoLNAStateControl, int ifgRdB, 
             sdrplay_api_Bw_MHzT ifFilterBandwidth, bool iFAGCEnabled, 

@@ -19,6 +19,11 @@ namespace SkySonde_Server
         public string COMPort { get; private set; }
 
         /// <summary>
+        /// Also shown by RTLSDRDownloadDialog when rtlsdr.dll is missing.
+        /// </summary>
+        internal const string RTLSDRMessage = "RTL-SDR: an affordable USB dongle software-defined radio.  Requires manual download of the DLL from osmocom (search for RelWithDebInfo to find the windows binaries, then unzip and copy the 32-bit rtlsdr.dll into SkySonde Server's installation folder): https://osmocom.org/projects/rtl-sdr/wiki/Rtl-sdr";
+
+        /// <summary>
         /// Checking a radio button here fires its CheckedChanged handler, so the matching
         /// description is already shown when the dialog opens.
         /// </summary>
@@ -76,7 +81,7 @@ namespace SkySonde_Server
             if (this.radioButtonRTLSDR.Checked)
             {
                 this.SelectedInputDataSource = MainForm.InputDataSource.RTLSDR;
-                this.ShowMessage("RTL-SDR: an affordable USB dongle software-defined radio.  Requires manual download of the DLL from osmocom (search for RelWithDebInfo to find the windows binaries, then unzip and copy the 32-bit rtlsdr.dll into SkySonde Server's installation folder): https://osmocom.org/projects/rtl-sdr/wiki/Rtl-sdr");
+                this.ShowMessage(RTLSDRMessage);
             }
         }
 

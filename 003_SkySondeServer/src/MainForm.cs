@@ -951,8 +951,8 @@ namespace SkySonde_Server
                                 }
                                 catch (System.IO.IOException)
                                 {
-                                    // Remove existing client
-                                    ErrorStatusHandler.ReportStatus("Client removed: " + client.Client.RemoteEndPoint.ToString());
+                                    // Remove existing client (a socket that has failed may no longer know its remote end point)
+                                    ErrorStatusHandler.ReportStatus("Client removed: " + client.Client.RemoteEndPoint?.ToString());
                                     clientList.RemoveAt(i);
                                     client.Close();
                                     List<string> ipAddresses = clientList.Select(c => c.Client.RemoteEndPoint.ToString()).ToList();
@@ -967,7 +967,7 @@ namespace SkySonde_Server
                             else
                             {
                                 // Remove existing client
-                                ErrorStatusHandler.ReportStatus("Client disconnected: " + client.Client.RemoteEndPoint.ToString());
+                                ErrorStatusHandler.ReportStatus("Client disconnected: " + client.Client.RemoteEndPoint?.ToString());
                                 clientList.RemoveAt(i);
                                 client.Close();
                                 List<string> ipAddresses = clientList.Select(c => c.Client.RemoteEndPoint.ToString()).ToList();

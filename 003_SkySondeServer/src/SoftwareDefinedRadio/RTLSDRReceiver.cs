@@ -50,7 +50,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
 
             SDR = rtlsdr;
 
-            double[] b = ZalraVel.DSPHelper.CalcLowpassFilterMathDotNet(rtlsdr.FinalSamplingRateHz, rtlsdr.FinalSamplingRateHz / 4.0 / 2.0, 41, new MathNet.Filtering.Windowing.BlackmanWindow());
+            double[] b = GenericSDR.CalcLowpassFilterMathDotNet(rtlsdr.FinalSamplingRateHz, rtlsdr.FinalSamplingRateHz / 4.0 / 2.0, 41, new MathNet.Filtering.Windowing.BlackmanWindow());
 
             receiverSideDecimFilterI = new NWaves.Filters.Base.FirFilter(b);
             receiverSideDecimFilterQ = new NWaves.Filters.Base.FirFilter(b);

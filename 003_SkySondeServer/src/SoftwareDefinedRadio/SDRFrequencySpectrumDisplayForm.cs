@@ -65,7 +65,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 // just added.
                 zedGraphControlFFT.GraphPane.CurveList.Clear();
                 zedGraphControlFFT.GraphPane.AddCurve("fft", fftPlotData, Color.Black);
-                zedGraphControlFFT.GraphPane.CurveList[0].Symbol.IsVisible = false;
+                ((LineItem)zedGraphControlFFT.GraphPane.CurveList[0]).Symbol.IsVisible = false;
 
                 centerLine.Location.X1 = carrierFrequencyMHz;
 

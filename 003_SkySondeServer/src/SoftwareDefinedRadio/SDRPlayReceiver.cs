@@ -34,7 +34,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 initialAntenna == "A" ? ZalraVel.SDRplayV3.Antenna.ANTENNA_A : ZalraVel.SDRplayV3.Antenna.ANTENNA_B,
                 true, 0,
                 true, 20,
-                SDRplayAPIv3.SDRplayAPI_Tuner.sdrplay_api_Bw_MHzT.sdrplay_api_BW_1_536, //Try to use a large bandwidth setting to get rid of spurs in shifted IQ
+                ZalraVel.SDRplayAPIv3.SDRplayAPI_Tuner.sdrplay_api_Bw_MHzT.sdrplay_api_BW_1_536, //Try to use a large bandwidth setting to get rid of spurs in shifted IQ
                 true, -30, 
                 true, true, true, ProcessSamples);
 

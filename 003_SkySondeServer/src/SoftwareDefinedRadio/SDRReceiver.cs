@@ -351,7 +351,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 filterInfo.PreDiscrimNumCoeffs += 1;
 
             //Pre-discriminator filter in time domain for removing H1'
-            double[] preDiscrimFilter = DSPHelper.CalcLowpassFilterMathDotNet(ExpectedSampleRate, filterInfo.PreDiscrimFc,
+            double[] preDiscrimFilter = GenericSDR.CalcLowpassFilterMathDotNet(ExpectedSampleRate, filterInfo.PreDiscrimFc,
                 filterInfo.PreDiscrimNumCoeffs, filterInfo.PreDiscrimWindow);
 
             preDiscrimFilterI = new FirFilter(preDiscrimFilter);
@@ -361,7 +361,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             if (filterInfo.PostDiscrimNumCoeffs % 2 == 0)
                 filterInfo.PostDiscrimNumCoeffs += 1;
 
-            double[] postDiscrimFilter = DSPHelper.CalcLowpassFilterMathDotNet(ExpectedSampleRate, filterInfo.PostDiscrimFc,
+            double[] postDiscrimFilter = GenericSDR.CalcLowpassFilterMathDotNet(ExpectedSampleRate, filterInfo.PostDiscrimFc,
                 filterInfo.PostDiscrimNumCoeffs, filterInfo.PostDiscrimWindow);
 
             this.postDiscrimFilter = new FirFilter(postDiscrimFilter);
@@ -377,11 +377,11 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                     filterInfo.MarkSpaceNumCoeffs += 1;
 
                 //Time & frequency domain: Mark carrier for AFSK decoding (not required for BFSK decoding)                
-                this.filterMark = new FirFilter(DSPHelper.CalcBandpassFilterMathDotNet(afskSampleRatePostDecim,
+                this.filterMark = new FirFilter(GenericSDR.CalcBandpassFilterMathDotNet(afskSampleRatePostDecim,
                     filterInfo.MarkFc1, filterInfo.MarkFc2, filterInfo.MarkSpaceNumCoeffs, filterInfo.MarkSpaceWindow));
 
                 //Time & frequency domain: Space carrier for AFSK decoding (not required for BFSK decoding)                
-                this.filterSpace = new FirFilter(DSPHelper.CalcBandpassFilterMathDotNet(afskSampleRatePostDecim,
+                this.filterSpace = new FirFilter(GenericSDR.CalcBandpassFilterMathDotNet(afskSampleRatePostDecim,
                     filterInfo.SpaceFc1, filterInfo.SpaceFc2, filterInfo.MarkSpaceNumCoeffs, filterInfo.MarkSpaceWindow));
             }
         }
@@ -488,7 +488,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                         lastBit = 0;
 
                     byte singleByte = 0;
-                    if (softwareUARTiMet54.AddDemodSample(lastBit, out singleByte))
+                    if (softwareUARTiMet54.AddDemodSample(lastBit, ref singleByte))
                         ByteReceivedBFSK?.Invoke(singleByte);
                 }
             }
@@ -514,7 +514,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                     int lastBit = avg1200 > avg2200 ? 1 : 0;
 
                     byte singleByte = 0;
-                    if (softwareUARTiMet1.AddDemodSample((byte)lastBit, out singleByte))
+                    if (softwareUARTiMet1.AddDemodSample((byte)lastBit, ref singleByte))
                         ByteReceivedAFSK?.Invoke(singleByte);
 
 

@@ -1,15 +1,37 @@
-using MathNet.Filtering.FIR;
 using System;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using MathNet.Filtering.Windowing;
 
-namespace SkySonde_Server.SoftwareDefinedRadio
+namespace ZalraVel
 {
-    public class RTLSDR : GenericSDR
+    public class RTLSDR : AbstractSDR
     {
         public const string LibRtlSdr = "rtlsdr.dll";
+
+        public int SamplingRateHz { get; private set; }
+
+        public double FrequencyMHz { get; private set; }
+
+        private readonly bool tunerAutomaticGain;
+        private readonly bool rtlDigitalAGC;
+
+        /// <summary>
+        /// Nothing is opened here; StartSDR opens the first device and streams at this frequency
+        /// and sample rate.
+        /// </summary>
+        public RTLSDR(double frequencyMHz, int samplingRateHz, bool tunerAutomaticGain, bool rtlDigitalAGC,
+            SamplesAvailableDelegate samplesAvailable)
+        {
+            FrequencyMHz = frequencyMHz;
+            SamplingRateHz = samplingRateHz;
+            this.tunerAutomaticGain = tunerAutomaticGain;
+            this.rtlDigitalAGC = rtlDigitalAGC;
+            SamplesAvailable = samplesAvailable;
+
+            FinalSamplingRateHz = (uint)samplingRateHz;
+            FinalCenterFrequencyMHz = frequencyMHz;
+        }
 
         [DllImport(LibRtlSdr, CallingConvention = CallingConvention.Cdecl)]
         private static extern uint rtlsdr_get_device_count();
@@ -124,7 +146,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             return Marshal.PtrToStringAnsi(rtlsdr_get_device_name_native(index));
         }
 
-        public override void InitSDR()
+        private void InitSDR()
         {
             // The callback is required before opening the device, because streaming calls it
             // without a null check.
@@ -136,7 +158,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             for (uint i = 0; i < deviceCount; i++)
             {
                 string s = rtlsdr_get_device_name(i);
-                ReportMessage?.Invoke("Device: " + s + "\r\n");
+                ReportStatus?.Invoke("Device: " + s + "\r\n");
             }
 
             // The first device listed is always opened; the enumeration above only reports names.
@@ -147,20 +169,18 @@ namespace SkySonde_Server.SoftwareDefinedRadio
 
             uint rtlFreq, tunerFreq;
             rtlsdr_get_xtal_freq(rtlDev, out rtlFreq, out tunerFreq);
-            ReportMessage?.Invoke("xtal freqs [Hz]: " + rtlFreq + " " + tunerFreq + "\r\n");
+            ReportStatus?.Invoke("xtal freqs [Hz]: " + rtlFreq + " " + tunerFreq + "\r\n");
             var t = rtlsdr_get_tuner_type(rtlDev);
-            ReportMessage?.Invoke("Tuner type: " + Enum.GetName(typeof(RtlSdrTunerType), t) + "\r\n");
+            ReportStatus?.Invoke("Tuner type: " + Enum.GetName(typeof(RtlSdrTunerType), t) + "\r\n");
 
-            // The sample rate is fixed here and overwrites any value set before InitSDR.
-            SamplingRateHz = 2400000;
             if (rtlsdr_set_sample_rate(rtlDev, (uint) SamplingRateHz) != 0)
                 throw new Exception("Could not set sample rate\r\n");
 
-            ReportMessage?.Invoke("Sample rate: " + rtlsdr_get_sample_rate(rtlDev) + "\r\n");
+            ReportStatus?.Invoke("Sample rate: " + rtlsdr_get_sample_rate(rtlDev) + "\r\n");
             if (rtlsdr_set_testmode(rtlDev, 0) != 0) throw new Exception("Could not set test mode");
-            // 0 selects automatic tuner gain, paired with the RTL digital AGC enabled next.
-            if (rtlsdr_set_tuner_gain_mode(rtlDev, 0) != 0) throw new Exception("Could not set tuner gain mode");
-            if (rtlsdr_set_agc_mode(rtlDev, 1) != 0) throw new Exception("Could not set agc");
+            // Gain mode 0 selects automatic tuner gain, 1 manual; the RTL digital AGC is separate.
+            if (rtlsdr_set_tuner_gain_mode(rtlDev, tunerAutomaticGain ? 0 : 1) != 0) throw new Exception("Could not set tuner gain mode");
+            if (rtlsdr_set_agc_mode(rtlDev, rtlDigitalAGC ? 1 : 0) != 0) throw new Exception("Could not set agc");
             if (rtlsdr_set_direct_sampling(rtlDev, 0) != 0) throw new Exception("Could not set direct sampling");
             // The buffer is reset before streaming so stale data is not delivered at start.
             if (rtlsdr_reset_buffer(rtlDev) != 0) throw new Exception("Could not reset buffer");
@@ -191,7 +211,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 // allocating for it.
                 if (sampleCount == 0 || sampleCount > 1000000)
                 {
-                    ReportMessage?.Invoke("Invalid sample count received: " + sampleCount);
+                    ReportError?.Invoke("Invalid sample count received: " + sampleCount);
                     return;
                 }
                 bufferI = GenericBufferUnsafe.Create((int)sampleCount, sizeof(Int16));
@@ -214,13 +234,14 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             SamplesAvailable(bufferPtrI, bufferPtrQ, sampleCount);
         }
 
-        public void StartSDR(double frequencyMHz)
+        public override void StartSDR()
         {
-            FrequencyMHz = frequencyMHz;
+            InitSDR();
+            double frequencyMHz = FrequencyMHz;
             // MHz is converted to Hz and truncated to uint; 403.5 MHz becomes 403500000.
             if (rtlsdr_set_center_freq(rtlDev, (uint) (frequencyMHz * 1000000)) != 0)
                 throw new Exception("Could not set center frequency\r\n");
-            ReportMessage?.Invoke("Center freq: " + rtlsdr_get_center_freq(rtlDev) + "\r\n");
+            ReportStatus?.Invoke("Center freq: " + rtlsdr_get_center_freq(rtlDev) + "\r\n");
 
             // Highest priority keeps the blocking read loop serviced so the USB stream is not
             // starved.
@@ -230,7 +251,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             };
             thread.Start();
 
-            ReportMessage?.Invoke("Started RTL-SDR\r\n");
+            ReportStatus?.Invoke("Started RTL-SDR\r\n");
         }
 
         public override void SetFrequency(double frequencyMHz)
@@ -239,8 +260,9 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             // throws and leaves the old value.
             if (rtlsdr_set_center_freq(rtlDev, (uint) (frequencyMHz * 1000000)) != 0)
                 throw new Exception("Could not set center frequency\r\n");
-            ReportMessage?.Invoke("Center freq: " + rtlsdr_get_center_freq(rtlDev) + "\r\n");
+            ReportStatus?.Invoke("Center freq: " + rtlsdr_get_center_freq(rtlDev) + "\r\n");
             FrequencyMHz = frequencyMHz;
+            FinalCenterFrequencyMHz = frequencyMHz;
         }
 
         public override void CloseSDR()
@@ -250,7 +272,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             rtlsdr_cancel_async(rtlDev);
             thread.Join();
             rtlsdr_close(rtlDev);
-            ReportMessage?.Invoke("Stopped/closed RTL-SDR\r\n");
+            ReportStatus?.Invoke("Stopped/closed RTL-SDR\r\n");
         }
     }
 }

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using SkySonde_Server.RadiosondeByteProcessing;
+using SkySonde_Server.SoftwareDefinedRadio;
+using Xunit;
+using static ZalraVel.SDRplayAPIv3.SDRplayAPI_Dev;
+using static ZalraVel.SDRplayAPIv3.SDRplayAPI_RXChannel;
+
+namespace SkySondeServer.Tests
+{
+    /// <summary>
+    /// The SDR demodulator, fed through DummySDRReceiver at 500 kS/s with signals.py's I/Q.
+    /// </summary>
+    [Collection("SkySonde")]
+    public class SDRTests
+    {
+        private static (List<float> i, List<float> q) ReadIQ(string fileName)
+        {
+            byte[] data = File.ReadAllBytes(fileName);
+            List<float> i = new List<float>(), q = new List<float>();
+            for (int n = 0; n < data.Length; n += 4)
+            {
+                i.Add(BitConverter.ToInt16(data, n));
+                q.Add(BitConverter.ToInt16(data, n + 2));
+            }
+            return (i, q);
+        }
+
+        [Fact]
+        public void AfskPathGivesTheIMet1Packets()
+        {
+            List<byte[]> packets = TestEnvironment.SamplePackets();
+            TestEnvironment.Signals("sdrplay", TestEnvironment.HomeFile("packets.bin"), TestEnvironment.HomeFile("afsk.iq"), "--lead", "0.2");
+            List<string> received = new List<string>();
+            iMet1ByteProcessor byteProcessor = new iMet1ByteProcessor((type, list, copy) => received.Add(TestEnvironment.Hex(list)), null, null);
+            DummySDRReceiver receiver = new DummySDRReceiver(byteProcessor.ProcessByte, null, null, null);
+
+            var (i, q) = ReadIQ(TestEnvironment.HomeFile("afsk.iq"));
+            receiver.ProcessSamples(i, q);
+
+            Assert.Equal(packets.Select(TestEnvironment.Hex), received);
+        }
+
+        [Fact]
+        public void BfskPathGivesTheIMet54FrameWithIMet54Filters()
+        {
+            TestEnvironment.Signals("imet54", TestEnvironment.HomeFile("imet54.bin"));
+            TestEnvironment.Signals("sdrplay", TestEnvironment.HomeFile("imet54.bin"), TestEnvironment.HomeFile("bfsk.iq"), "--bfsk", "--lead", "0.1");
+            byte[] frame = File.ReadAllBytes(TestEnvironment.HomeFile("imet54.bin"));
+            List<(PacketType type, string hex)> received = new List<(PacketType, string)>();
+            iMet54ByteProcessor byteProcessor = new iMet54ByteProcessor((type, list, copy) => received.Add((type, TestEnvironment.Hex(list))), null, null);
+            DummySDRReceiver receiver = new DummySDRReceiver(null, byteProcessor.ProcessByte, null, null);
+
+            Assert.True(receiver.ApplyRadiosondeFilterSet(SDRReceiver.RadiosondeFilterSetEnum.IMET_54_FILTERS));
+            var (i, q) = ReadIQ(TestEnvironment.HomeFile("bfsk.iq"));
+            receiver.ProcessSamples(i, q);
+
+            // The packet is the coded frame from its revision byte on
+            Assert.Equal((PacketType.IMET_54, TestEnvironment.Hex(frame.Skip(20))), received.Single());
+        }
+
+        [Fact]
+        public void BindingSizesMatchTheApiLayout()
+        {
+            Assert.Equal(64, Marshal.SizeOf(typeof(sdrplay_api_DevParamsT)));
+            Assert.Equal(144, Marshal.SizeOf(typeof(sdrplay_api_RxChannelParamsT)));
+        }
+    }
+}
