@@ -314,7 +314,7 @@ namespace RadiosondeParsingLibrary
             T += 273.15;
             // c5 is in kelvin and c4 is the pressure at c5. So t = 0.01 °C gives logP =
             // log10(6.1071), which returns 6.1071.
-            double logP = c1 * (c5 / T - 1) - c2 * Math.Log10(c5 / T) + c3 * (1.0 - T / c5) + Math.Log10(c4);
+            double logP = c1 * (c5 / T - 1) + c2 * Math.Log10(c5 / T) + c3 * (1.0 - T / c5) + Math.Log10(c4);
             return Math.Pow(10.0, logP);
         }
 

@@ -63,6 +63,37 @@ namespace SkySondeServer.Tests
         }
 
         [Fact]
+        public void SpectrumWindowSwitchesFilterSetsAndRefusesNone()
+        {
+            List<string> statuses = new List<string>();
+            SDRWithSpectrum sdr = TestEnvironment.OnUi(() =>
+            {
+                SDRWithSpectrum started = new SDRWithSpectrum(SDRType.RTLSDR, 0, 0, (type, list, copy) => { },
+                    message => { lock (statuses) statuses.Add(message); }, message => { });
+                started.Start();
+                return started;
+            });
+            try
+            {
+                TestEnvironment.OnUi(() =>
+                {
+                    sdr.ChangeRadiosondeFilterSet(SDRReceiver.RadiosondeFilterSetEnum.IMET_54_FILTERS);
+                    Assert.Equal("iMet-54 Filters", ((SDRFrequencySpectrumDisplayForm)TestEnvironment.Field(sdr, "spectrum")).FilterSetStatusText);
+                    sdr.ChangeRadiosondeFilterSet(SDRReceiver.RadiosondeFilterSetEnum.IMET_54_FILTERS);
+                    sdr.ChangeRadiosondeFilterSet(SDRReceiver.RadiosondeFilterSetEnum.IMET_1_4_FILTERS);
+                    Assert.Equal("iMet-1/4 Filters", ((SDRFrequencySpectrumDisplayForm)TestEnvironment.Field(sdr, "spectrum")).FilterSetStatusText);
+                });
+                lock (statuses)
+                    Assert.Equal(new[] { "Set iMet-1/4 SDR filters", "Set iMet-54 SDR filters", "Set iMet-1/4 SDR filters" }, statuses.Where(s => s.StartsWith("Set iMet")).ToArray());
+                Assert.Throws<Exception>(() => sdr.ChangeRadiosondeFilterSet(SDRReceiver.RadiosondeFilterSetEnum.NONE));
+            }
+            finally
+            {
+                TestEnvironment.OnUi(() => sdr.Stop());
+            }
+        }
+
+        [Fact]
         public void BindingSizesMatchTheApiLayout()
         {
             Assert.Equal(64, Marshal.SizeOf(typeof(sdrplay_api_DevParamsT)));
