@@ -16,6 +16,7 @@ sends. --lead SECONDS sets the idle line before the bytes (default 1).
 """
 import argparse
 import math
+import random
 import struct
 import wave
 
@@ -25,6 +26,9 @@ AFSK_DEVIATION_HZ, BFSK_DEVIATION_HZ = 5000.0, 4000.0
 TABLE_SIZE = 4096
 SINE = [math.sin(2 * math.pi * i / TABLE_SIZE) for i in range(TABLE_SIZE)]
 COSINE = [math.cos(2 * math.pi * i / TABLE_SIZE) for i in range(TABLE_SIZE)]
+# Receiver noise on the I/Q, 30 dB below the signal, repeated from a fixed table
+random.seed(0)
+NOISE = [random.gauss(0.0, 0.03) for i in range(8191)]
 
 
 def crc(data, width, poly, init):
@@ -107,14 +111,14 @@ def afsk_audio(levels, rate):
 
 
 def fm_iq(modulation, deviation_hz, rate):
-    """Unit-amplitude I/Q whose frequency is deviation * modulation."""
+    """Unit-amplitude I/Q whose frequency is deviation * modulation, with receiver noise."""
     phase = 0.0
     step = deviation_hz / rate * TABLE_SIZE
     iq = []
-    for value in modulation:
+    for n, value in enumerate(modulation):
         phase += step * value
         index = int(phase) % TABLE_SIZE
-        iq.append((COSINE[index], SINE[index]))
+        iq.append((COSINE[index] + NOISE[2 * n % 8191], SINE[index] + NOISE[(2 * n + 1) % 8191]))
     return iq
 
 

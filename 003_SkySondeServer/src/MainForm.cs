@@ -386,10 +386,12 @@ namespace SkySonde_Server
             if (richTextBoxStatus.Text.Length > 100000)
                 richTextBoxStatus.Clear();
 
-            // Change color if this is an error
+            // Change color if this is an error, back to the normal color if not
             if (isError)
                 richTextBoxStatus.SelectionColor = Color.Red;
-            
+            else
+                richTextBoxStatus.SelectionColor = richTextBoxStatus.ForeColor;
+
 
             // Write the status message
             richTextBoxStatus.AppendText(message);
