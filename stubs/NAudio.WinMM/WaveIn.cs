@@ -21,8 +21,6 @@ namespace NAudio.Wave
     /// </summary>
     public class WaveIn
     {
-        public const string WavFileVariable = "STANDIN_AUDIO_WAV";
-
         /// <summary>
         /// The one input device's volume, shared by its mixer lines; 50 % passes the samples
         /// unchanged.
@@ -62,7 +60,7 @@ namespace NAudio.Wave
             {
                 throw new InvalidOperationException("Already recording");
             }
-            short[] samples = ReadWavFile(Environment.GetEnvironmentVariable(WavFileVariable));
+            short[] samples = ReadWavFile(Environment.GetEnvironmentVariable("STANDIN_AUDIO_WAV"));
             context = SynchronizationContext.Current;
             recording = true;
             new Thread(() => Record(samples)) { IsBackground = true, Name = "Stand-in sound card" }.Start();

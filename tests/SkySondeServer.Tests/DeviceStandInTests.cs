@@ -45,6 +45,33 @@ namespace SkySondeServer.Tests
         }
 
         [Fact]
+        public void RtlSdrSourceDecodesIMet54AndRelabelsTheLamps()
+        {
+            TestEnvironment.Signals("imet54", TestEnvironment.HomeFile("imet54.bin"));
+            TestEnvironment.Signals("rtlsdr", TestEnvironment.HomeFile("imet54.bin"), TestEnvironment.HomeFile("imet54.iq"), "--bfsk", "--lead", "2");
+            byte[] frame = File.ReadAllBytes(TestEnvironment.HomeFile("imet54.bin"));
+            Environment.SetEnvironmentVariable("STANDIN_RTLSDR_IQ", TestEnvironment.HomeFile("imet54.iq"));
+            SkySonde_Server.Properties.Settings.Default.dataSource = "RTLSDR";
+            MainForm form = ProgramTests.StartMainForm();
+            try
+            {
+                using (TcpClient client = ProgramTests.ConnectClient(form))
+                {
+                    Assert.Equal(TestEnvironment.Hex(frame.Skip(20)), ProgramTests.ReadLines(client, 1).Single());
+                    Assert.True(TestEnvironment.WaitFor(() => TestEnvironment.OnUi(() => ((Label)TestEnvironment.Field(form, "ptuLabel")).Text == "iMet-54"), 5));
+                    TestEnvironment.OnUi(() => Assert.Equal("", ((Label)TestEnvironment.Field(form, "ptuxLabel")).Text));
+                    // The lamp goes out 300 ms after the packet
+                    Assert.True(TestEnvironment.WaitFor(() => !(bool)TestEnvironment.OnUi(() => TestEnvironment.Field(form, "ptuReceived")), 5));
+                }
+            }
+            finally
+            {
+                TestEnvironment.OnUi(() => form.Close());
+                Environment.SetEnvironmentVariable("STANDIN_RTLSDR_IQ", null);
+            }
+        }
+
+        [Fact]
         public unsafe void SdrplayRsp2DeliversTheSamplesOfTheFile()
         {
             const int count = 3000;

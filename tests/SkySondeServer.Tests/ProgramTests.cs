@@ -95,7 +95,7 @@ namespace SkySondeServer.Tests
                 leaving.Close();
 
                 // Packets arrive from the sound card once the WAV is playing
-                Environment.SetEnvironmentVariable(NAudio.Wave.WaveIn.WavFileVariable, TestEnvironment.HomeFile("server.wav"));
+                Environment.SetEnvironmentVariable("STANDIN_AUDIO_WAV", TestEnvironment.HomeFile("server.wav"));
                 ClickMenu(form, "audioToolStripMenuItem");
 
                 Assert.Equal(packets.Select(TestEnvironment.Hex), ReadLines(client, packets.Count));
@@ -126,10 +126,38 @@ namespace SkySondeServer.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable(NAudio.Wave.WaveIn.WavFileVariable, null);
+                Environment.SetEnvironmentVariable("STANDIN_AUDIO_WAV", null);
                 client?.Close();
                 blocker.Stop();
                 TestEnvironment.OnUi(() => { if (!form.IsDisposed) form.Close(); });
+            }
+        }
+
+        [Fact]
+        public void SavedSourceThatFailsOffersTheDataSourceDialog()
+        {
+            SkySonde_Server.Properties.Settings.Default.dataSource = "SerialPortModem";
+            SkySonde_Server.Properties.Settings.Default.serialCOMPort = TestEnvironment.HomeFile("no-such-port");
+            MainForm form = TestEnvironment.OnUi(() =>
+            {
+                TestEnvironment.AnswerNextWindow<Form>(box => box.DialogResult = DialogResult.OK, box => box.GetType().Name == "MessageBoxForm");
+                TestEnvironment.AnswerNextWindow<InputDataSourceSelectionDialog>(dialog =>
+                {
+                    ((RadioButton)TestEnvironment.Field(dialog, "radioButtonSoundCardAudio")).Checked = true;
+                    dialog.AcceptButton.PerformClick();
+                });
+                MainForm started = new MainForm();
+                started.Show();
+                return started;
+            });
+            try
+            {
+                Assert.Equal("Audio", SkySonde_Server.Properties.Settings.Default.dataSource);
+                Assert.False(form.IsDisposed);
+            }
+            finally
+            {
+                TestEnvironment.OnUi(() => form.Close());
             }
         }
 

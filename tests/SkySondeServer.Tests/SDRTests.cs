@@ -63,6 +63,27 @@ namespace SkySondeServer.Tests
         }
 
         [Fact]
+        public void ChromosomeFiltersDecodeAttenuatedNoisySamplesAndBadChromosomesAreRefused()
+        {
+            List<byte[]> packets = TestEnvironment.SamplePackets();
+            TestEnvironment.Signals("sdrplay", TestEnvironment.HomeFile("packets.bin"), TestEnvironment.HomeFile("afsk.iq"), "--lead", "0.2");
+            List<string> received = new List<string>();
+            iMet1ByteProcessor byteProcessor = new iMet1ByteProcessor((type, list, copy) => received.Add(TestEnvironment.Hex(list)), null, null);
+            DummySDRReceiver receiver = new DummySDRReceiver(byteProcessor.ProcessByte, null, null, null);
+
+            // The iMet-1/4 set, written as a chromosome; every window index picks its window
+            receiver.SetFilterInfoFromChromosomeIMet1(new[] { 70, 38153, 5, 101, 15000, 2, 151, 1023, 2138, 1200, 2372, 8 });
+            var (i, q) = ReadIQ(TestEnvironment.HomeFile("afsk.iq"));
+            Random random = new Random(1);
+            List<float> noise = i.Select(_ => (float)(random.NextDouble() - 0.5)).ToList();
+            receiver.ProcessSamples(i, q, noise, 0.5f, 400f);
+
+            Assert.Equal(packets.Select(TestEnvironment.Hex), received);
+            Assert.Throws<Exception>(() => receiver.SetFilterInfoFromChromosomeIMet1(new int[11]));
+            Assert.Throws<Exception>(() => receiver.SetFilterInfoFromChromosomeIMet54(new[] { 31, 25000, 14, 68, 11433, 1 }));
+        }
+
+        [Fact]
         public void SpectrumWindowSwitchesFilterSetsAndRefusesNone()
         {
             List<string> statuses = new List<string>();

@@ -21,7 +21,7 @@ namespace SkySondeServer.Tests
         {
             List<byte[]> packets = TestEnvironment.SamplePackets();
             TestEnvironment.Signals("wav", TestEnvironment.HomeFile("packets.bin"), TestEnvironment.HomeFile("packets.wav"), "--lead", "0.3");
-            Environment.SetEnvironmentVariable(NAudio.Wave.WaveIn.WavFileVariable, TestEnvironment.HomeFile("packets.wav"));
+            Environment.SetEnvironmentVariable("STANDIN_AUDIO_WAV", TestEnvironment.HomeFile("packets.wav"));
             List<string> received = new List<string>();
             AudioModem1200Baud audioModem = null;
             try
@@ -39,7 +39,7 @@ namespace SkySondeServer.Tests
             }
             finally
             {
-                Environment.SetEnvironmentVariable(NAudio.Wave.WaveIn.WavFileVariable, null);
+                Environment.SetEnvironmentVariable("STANDIN_AUDIO_WAV", null);
                 TestEnvironment.OnUi(() => audioModem?.StopReceiving());
             }
         }

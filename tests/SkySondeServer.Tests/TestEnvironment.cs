@@ -167,12 +167,12 @@ namespace SkySondeServer.Tests
         /// On the GUI thread: answers the next window of type T that opens, for example a modal
         /// dialog that the call after this one shows.
         /// </summary>
-        public static void AnswerNextWindow<T>(Action<T> answer) where T : Form
+        public static void AnswerNextWindow<T>(Action<T> answer, Func<T, bool> match = null) where T : Form
         {
             Timer timer = new Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
-                T window = Application.OpenForms.OfType<T>().FirstOrDefault();
+                T window = Application.OpenForms.OfType<T>().FirstOrDefault(match ?? (form => true));
                 if (window != null && window.Visible)
                 {
                     timer.Stop();
