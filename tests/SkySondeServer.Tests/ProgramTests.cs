@@ -88,7 +88,8 @@ namespace SkySondeServer.Tests
             try
             {
                 Assert.Equal(configuredPort + 1, ListeningPort(form));
-                string rawLog = Directory.GetFiles(Path.Combine(TestEnvironment.Home, ".config", "SkySonde Server"), DateTime.UtcNow.ToString("yyyyMMdd") + "_*.raw").Single();
+                string rawLog = ((FileStream)((StreamWriter)TestEnvironment.Field(form, "rawWriter")).BaseStream).Name;
+                Assert.Matches(Regex.Escape(Path.Combine(TestEnvironment.Home, ".config", "SkySonde Server", DateTime.UtcNow.ToString("yyyyMMdd") + "_")) + @"\d+\.raw$", rawLog);
 
                 client = ConnectClient(form);
                 leaving = ConnectClient(form);
@@ -107,7 +108,8 @@ namespace SkySondeServer.Tests
                 { UseShellExecute = false, RedirectStandardOutput = true }))
                     logLines = cat.StandardOutput.ReadToEnd().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 Assert.All(logLines, line => Assert.Matches(@"^\d{4}/\d{2}/\d{2}, \d{2}:\d{2}:\d{2}\.\d{3}, [0-9A-F]+$", line));
-                Assert.Equal(packets.Select(TestEnvironment.Hex), logLines.Select(line => line.Split(' ').Last()));
+                // The log is appended to, so the packets are its last lines
+                Assert.Equal(packets.Select(TestEnvironment.Hex), logLines.Skip(logLines.Length - packets.Count).Select(line => line.Split(' ').Last()));
 
                 ClickMenu(form, "quitToolStripMenuItem");
                 Assert.True(TestEnvironment.WaitFor(() =>
