@@ -3,8 +3,11 @@
 
   signals.py packets OUT.bin               one iMet-1 packet of each type (PTU, GPS, XDATA,
                                            PTUX, GPSX), each with its CRC-16
-  signals.py imet54 OUT.bin                one iMet-54 frame (revision 3): preamble, four 0x24,
-                                           then the Hamming(8,4)-coded frame with its CRC-32
+  signals.py imet54 OUT.bin [--revision 2] [--xdata]
+                                           one iMet-54 frame (revision 3 unless given): preamble,
+                                           four 0x24, then the Hamming(8,4)-coded frame with its
+                                           CRC-32; --xdata adds (to revision 3) 320 uncoded xdata
+                                           bytes ending in their own CRC-32
   signals.py wav IN.bin OUT.wav            the bytes as Bell 202 AFSK (1200 baud 8N1, mark
                                            1200 Hz = 1, space 2200 Hz = 0), 48 kHz 16-bit mono
   signals.py rtlsdr IN.bin OUT.iq [--bfsk] the bytes frequency-modulated on the carrier, at
@@ -57,25 +60,31 @@ def imet1_packets():
 
 
 def hamming84(nibble):
-    """The code word of the decoder's parity check matrix: data bits 6, 5, 4 and 2."""
+    """The code word of the decoder's parity check matrix: data bits 1, 2, 3 and 5."""
     for word in range(256):
-        data = (word >> 6 & 1) << 3 | (word >> 5 & 1) << 2 | (word >> 4 & 1) << 1 | (word >> 2 & 1)
+        data = (word >> 1 & 1) << 3 | (word >> 2 & 1) << 2 | (word >> 3 & 1) << 1 | (word >> 5 & 1)
         checks = (word & 0xAA, word & 0x66, word & 0x1E, word)
         if data == nibble and all(bin(check).count('1') % 2 == 0 for check in checks):
             return word
     raise ValueError(nibble)
 
 
-def imet54_frame():
-    revision = 0x03
+def imet54_frame(revision, xdata):
+    revision |= 0x40 if xdata else 0                                   # bit 6 flags xdata
     decoded = bytearray(range(100, 152))                               # 52 data bytes
     check = crc(bytes([revision]) + decoded, 32, 0x04C11DB7, 0xFFFFFFFF)
     decoded += struct.pack('<I', check)                                # CRC, low byte first
+    if revision & 0x3F < 3:
+        decoded[52] = (decoded[52] + 1) & 0xFF                         # revisions 1/2 send CRC + 1
     words = [hamming84(nibble) for value in decoded for nibble in (value & 0x0F, value >> 4)]
     coded = bytearray()
     for block in range(0, len(words), 8):                              # 8x8 bit transpose
         code = words[block:block + 8]
         coded += bytes(sum((code[m] >> k & 1) << (7 - m) for m in range(8)) for k in range(8))
+    if xdata:
+        # The GPS flags (bytes 40 and 41) leave 0x2000 clear: no command frame, uncoded xdata
+        payload = bytes(range(256)) + bytes(range(60))
+        coded += payload + struct.pack('<I', crc(payload, 32, 0x04C11DB7, 0xFFFFFFFF))
     return bytes([0x00, 0x55] * 8 + [0x24] * 4 + [revision]) + bytes(coded)
 
 
@@ -135,11 +144,13 @@ def main():
     parser.add_argument('files', nargs='+')
     parser.add_argument('--bfsk', action='store_true')
     parser.add_argument('--lead', type=float, default=1.0)
+    parser.add_argument('--revision', type=int, default=3)
+    parser.add_argument('--xdata', action='store_true')
     args = parser.parse_args()
 
     if args.kind in ('packets', 'imet54'):
         with open(args.files[0], 'wb') as out:
-            out.write(imet1_packets() if args.kind == 'packets' else imet54_frame())
+            out.write(imet1_packets() if args.kind == 'packets' else imet54_frame(args.revision, args.xdata))
         return
 
     with open(args.files[0], 'rb') as source:

@@ -12,7 +12,7 @@ namespace ParsingLibraryExample
         static void Main()
         {
             Hamming84Decoder decoder = new Hamming84Decoder();
-            // 0xB4 carries the nibble 0x7; the second word has bit 3 flipped, the third bits 3 and 6
+            // 0xB4 carries the nibble 0x5; the second word has bit 3 flipped, the third bits 3 and 6
             foreach (byte word in new byte[] { 0xB4, 0xBC, 0xFC })
             {
                 if (decoder.DecodeHamming84(word, out byte nibble))

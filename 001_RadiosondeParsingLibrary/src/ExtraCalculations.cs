@@ -37,8 +37,9 @@ namespace RadiosondeParsingLibrary
             double finalLongitude = startLongitude + Math.Atan2((Math.Sin(bearing)) * (Math.Sin(distance / EARTH_RADIUS)) * (Math.Cos(startLatitude)),
                                                    (Math.Cos(distance / EARTH_RADIUS)) - ((Math.Sin(startLatitude)) * (Math.Sin(finalLatitude))));
 
-            // normalize to -PI-PI 
-            finalLongitude = (finalLongitude + Math.PI) % (2 * Math.PI) - Math.PI;
+            // normalize to -PI-PI (the raw value lies within -2 PI to 2 PI, so adding 3 PI keeps the
+            // remainder's operand positive)
+            finalLongitude = (finalLongitude + 3 * Math.PI) % (2 * Math.PI) - Math.PI;
 
             LatLon retVal;
             retVal.latitude = finalLatitude * RADIANS_TO_DEGREES;
@@ -107,26 +108,29 @@ namespace RadiosondeParsingLibrary
             // first we need to obtain the date and time of the first data record
             // as we'll need this when reprocessing
 
-            StreamReader csvFile = new StreamReader(new FileStream(fileNameWithPath, FileMode.Open, FileAccess.Read));
-            // Only the first line is read. An empty file or a blank first line throws.
-            if (csvFile.EndOfStream)
+            using (StreamReader csvFile = new StreamReader(new FileStream(fileNameWithPath, FileMode.Open, FileAccess.Read)))
             {
-                throw new Exception("No raw data in file when parsing initial date/time for reprocessing");
-            }
-            string rawDataRecord = csvFile.ReadLine().Trim();
-            if (rawDataRecord.Length == 0)
-            {
-                throw new Exception("No raw data in file when parsing initial date/time for reprocessing");
-            }
-            string[] dataStrings = rawDataRecord.Split(new char[] { ',' });
+                // Only the first line is read. An empty file or a blank first line throws, and
+                // the file is closed either way.
+                if (csvFile.EndOfStream)
+                {
+                    throw new Exception("No raw data in file when parsing initial date/time for reprocessing");
+                }
+                string rawDataRecord = csvFile.ReadLine().Trim();
+                if (rawDataRecord.Length == 0)
+                {
+                    throw new Exception("No raw data in file when parsing initial date/time for reprocessing");
+                }
+                string[] dataStrings = rawDataRecord.Split(new char[] { ',' });
 
-            // DateTime.Parse uses the current culture, so the date in the file must match the
-            // machine's format. The result has an unspecified Kind and no time zone conversion
-            // happens here. A first line with fewer than two comma-separated fields throws an
-            // IndexOutOfRangeException.
-            DateTime dataUTCDateTime = DateTime.Parse(dataStrings[0].Trim() + " " + dataStrings[1].Trim());
-            csvFile.Close();
-            return dataUTCDateTime;
+                // DateTime.Parse uses the current culture, so the date in the file must match the
+                // machine's format. The result has an unspecified Kind and no time zone conversion
+                // happens here. A first line with fewer than two comma-separated fields throws an
+                // IndexOutOfRangeException.
+                DateTime dataUTCDateTime = DateTime.Parse(dataStrings[0].Trim() + " " + dataStrings[1].Trim());
+                csvFile.Close();
+                return dataUTCDateTime;
+            }
         }
 
 
@@ -253,7 +257,7 @@ namespace RadiosondeParsingLibrary
             // Interpolates along x on both edges first, then along y between those two results.
             double r2 = LinearInterpolate(x, x1, z12, x2, z22);
             double r1 = LinearInterpolate(x, x1, z11, x2, z21);
-            return LinearInterpolate(y, y1, r2, y2, r1);
+            return LinearInterpolate(y, y1, r1, y2, r2);
         }
 
 

@@ -132,9 +132,11 @@ namespace RadiosondeParsingLibrary
         // This should only be done if there are no errors or if the errors have been corrected
         private byte GetHammingDataNibble(byte data)
         {
-            // Takes data bits 6, 5, 4 and 2 (masks 0x40, 0x20, 0x10, 0x04) as result bits 3 to 0.
-            // For example 0x74 gives 0x0F. The masks must change if the bit layout of H changes.
-            return (byte)((((((0 | (((0b01000000 & (int)data) == 0) ? 0 : 1) << 1) | (((0b00100000 & (int)data) == 0) ? 0 : 1)) << 1) | (((0b00010000 & (int)data) == 0) ? 0 : 1)) << 1) | (((0b00000100 & (int)data) == 0) ? 0 : 1));
+            // Bits 0, 4, 6 and 7 are the parity bits of H (its unit columns and the overall
+            // parity), so the data bits are 1, 2, 3 and 5 (masks 0x02, 0x04, 0x08, 0x20), taken
+            // in column order as result bits 3 to 0. For example 0xFF gives 0x0F. The masks must
+            // change if the bit layout of H changes.
+            return (byte)((((((0 | (((0b00000010 & (int)data) == 0) ? 0 : 1) << 1) | (((0b00000100 & (int)data) == 0) ? 0 : 1)) << 1) | (((0b00001000 & (int)data) == 0) ? 0 : 1)) << 1) | (((0b00100000 & (int)data) == 0) ? 0 : 1));
         }
 
         // modulus operator for floating point values - needed because % keeps the sign

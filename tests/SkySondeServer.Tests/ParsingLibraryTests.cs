@@ -13,14 +13,15 @@ namespace SkySondeServer.Tests
     {
         /// <summary>
         /// The 16 code words: bytes that pass all four parity checks of the extended Hamming
-        /// (8,4) code (bits 1,3,5,7; 1,2,5,6; 1,2,3,4; all), with data bits 6, 5, 4 and 2.
+        /// (8,4) code (bits 1,3,5,7; 1,2,5,6; 1,2,3,4; all), with data bits 1, 2, 3 and 5, the
+        /// bits that are no parity bit.
         /// </summary>
         private static IEnumerable<(byte word, byte nibble)> CodeWords()
         {
             int[] checks = { 0xAA, 0x66, 0x1E, 0xFF };
             return Enumerable.Range(0, 256)
                 .Where(word => checks.All(mask => CountBits(word & mask) % 2 == 0))
-                .Select(word => ((byte)word, (byte)((word >> 6 & 1) << 3 | (word >> 5 & 1) << 2 | (word >> 4 & 1) << 1 | (word >> 2 & 1))));
+                .Select(word => ((byte)word, (byte)((word >> 1 & 1) << 3 | (word >> 2 & 1) << 2 | (word >> 3 & 1) << 1 | (word >> 5 & 1))));
         }
 
         private static int CountBits(int value) => Convert.ToString(value, 2).Count(c => c == '1');
@@ -86,6 +87,15 @@ namespace SkySondeServer.Tests
             ExtraCalculations.LatLon destination = ExtraCalculations.DestinationGivenDistanceAndBearingFromStartLatLon(85.18, 89.68, 40, -105);
             Assert.Equal(40.0, destination.latitude, 2);
             Assert.Equal(-104.0, destination.longitude, 2);
+        }
+
+        [Fact]
+        public void BilinearInterpolationTakesEachEdgeAtItsOwnY()
+        {
+            // Corners: 0 at (x1, y1), 10 at (x2, y1), 30 at (x2, y2), 20 at (x1, y2)
+            Assert.Equal(0.0, ExtraCalculations.BilinearInterpolate(0, 0, 0, 0, 1, 1, 0, 10, 30, 20), 6);
+            // Halfway along x the y1 edge gives 5 and the y2 edge 25; a quarter of the way to y2 is 10
+            Assert.Equal(10.0, ExtraCalculations.BilinearInterpolate(0.5, 0.25, 0, 0, 1, 1, 0, 10, 30, 20), 6);
         }
 
         [Fact]
