@@ -55,9 +55,9 @@ namespace SkySonde_Server
 
                         //Only allow up to N attempts before declaring error
                         fileLogNum++;
-                        // The counter is bumped even after success, but the loop has already ended
-                        // so it only matters on failure.
-                        if (fileLogNum > 50)
+                        // The counter is bumped even after success, so the limit applies only
+                        // while no file has opened.
+                        if (attemptingToOpenLog && fileLogNum > 50)
                         {
                             throw new Exception("Could not open log file for writing (or too many SkySonde Server instances are running)");
                         }

@@ -198,8 +198,8 @@ namespace SkySonde_Server
                     // Increment count for file
                     ++logCount;
                     // Numbered names are tried in turn, and the constructor gives up after the
-                    // twentieth attempt.
-                    if (logCount > 20)
+                    // twentieth failed attempt.
+                    if (!success && logCount > 20)
                     {
                         // Low sensitivity to extra long runs on the same day, don't worry about 5amTL->4amTL Sunday morning runs
                         throw new Exception("Could not open raw log file for writing (or too many SkySonde Server instances are running)");
@@ -901,7 +901,8 @@ namespace SkySonde_Server
                     }
 
                     // Accept new client connections - don't take more than 50 because it might take too much resources to keep up
-                    if (listener.Pending() && clientList.Count() < 50)
+                    // (none when no port could be opened; the packets are still logged)
+                    if (listener.Server.IsBound && listener.Pending() && clientList.Count() < 50)
                     {
                         // Accept new TCP client and show their IP address in GUI
                         TcpClient client = listener.AcceptTcpClient();
@@ -1004,6 +1005,9 @@ namespace SkySonde_Server
 
             // Stop listening
             listener.Stop();
+
+            // Stop the raw logging here, after the last packet this thread writes
+            rawWriter.Close();
         }
         #endregion
 
@@ -1029,12 +1033,13 @@ namespace SkySonde_Server
             if (backgroundWorkerSerialAndNetwork != null)
             {
                 // CancelAsync only sets CancellationPending and does not wait. The worker leaves
-                // the loop after its current pass and then closes clients and the listener itself.
+                // the loop after its current pass and then closes clients, the listener and the
+                // raw log itself.
                 backgroundWorkerSerialAndNetwork.CancelAsync();
             }
             
-            // Stop the raw logging
-            if (rawWriter != null)
+            // Stop the raw logging (when no worker is left to do it)
+            else if (rawWriter != null)
             {
                 // Closing the writer flushes any remaining log text to the file.
                 rawWriter.Close();
@@ -1225,6 +1230,9 @@ namespace SkySonde_Server
 
             // Open a new 1200 Baud modem
             audioModem = new AudioModem1200Baud(Properties.Settings.Default.audioInputDeviceNumber);
+            // A volume window made for the old modem is made again for this one when next opened
+            volumeControlWindow?.Dispose();
+            volumeControlWindow = null;
             // The modem can ask for a retry through this delegate, and its decoded bytes go to the
             // same byte processor as the serial port.
             audioModem.TryToRestartAudioModem = new AudioModem1200Baud.TryToRestartAudioModemDelegate(TryToRestartAudioModem);

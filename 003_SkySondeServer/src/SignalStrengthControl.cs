@@ -41,6 +41,7 @@ namespace SkySonde_Server
             if (displayHeight > height) displayHeight = height;
 
             g.FillRectangle(b, (int)(y), (int)(x), (int)displayHeight, eachWidth);
+            b.Dispose();
             g.DrawRectangle(p, (int)(y), (int)(x), (int)height, eachWidth);
         }
     }

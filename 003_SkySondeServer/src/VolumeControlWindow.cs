@@ -52,14 +52,17 @@ namespace SkySonde_Server
         }
 
         /// <summary>
-        /// Hide window rather than close it
+        /// Hide window rather than close it when the user closes it
         /// </summary>
         private void VolumeControlWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Cancelling the close keeps this instance and its modem reference, so it can be shown
-            // again later.
-            this.Hide();
-            e.Cancel = true;
+            // Cancelling the user's close keeps this instance and its modem reference, so it can
+            // be shown again later. Any other close (application exit, Windows shutdown) goes on.
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                this.Hide();
+                e.Cancel = true;
+            }
         }
     }
 }

@@ -31,6 +31,11 @@ namespace NAudio.Wave
             PlaybackState = PlaybackState.Stopped;
         }
 
+        public void Dispose()
+        {
+            Stop();
+        }
+
         private void Drain()
         {
             Stopwatch clock = Stopwatch.StartNew();

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Threading;
 using System.Windows.Forms;
 using SkySonde_Server;
 using SkySonde_Server.Intermet3050A;
@@ -107,9 +108,11 @@ namespace SkySondeServer.Tests
         /// <summary>
         /// Starts the stand-in on packets.bin and the main form on the sound card, connects a
         /// client, switches to the stand-in's source with selectSource (on the GUI thread, given
-        /// the stand-in's port name) and returns the lines the client receives.
+        /// the stand-in's port name), runs whileReceiving on the stand-in, if given, and returns
+        /// the lines the client receives.
         /// </summary>
-        private static List<string> LinesFromSerialStandIn(string standInScript, int lineCount, Action<MainForm, string> selectSource)
+        private static List<string> LinesFromSerialStandIn(string standInScript, int lineCount, Action<MainForm, string> selectSource,
+            Action<Process> whileReceiving = null)
         {
             (Process standIn, string portName) = TestEnvironment.StartSerialStandIn(standInScript, TestEnvironment.HomeFile("packets.bin"));
             SkySonde_Server.Properties.Settings.Default.dataSource = "Audio";
@@ -119,6 +122,7 @@ namespace SkySondeServer.Tests
                 using (TcpClient client = ProgramTests.ConnectClient(form))
                 {
                     TestEnvironment.OnUi(() => selectSource(form, portName));
+                    whileReceiving?.Invoke(standIn);
                     return ProgramTests.ReadLines(client, lineCount);
                 }
             }
@@ -147,21 +151,77 @@ namespace SkySondeServer.Tests
             Assert.Equal(packets.Select(TestEnvironment.Hex), lines);
         }
 
+        /// <summary>
+        /// On the GUI thread: the next 3050A setup dialog gets the port name and OK.
+        /// </summary>
+        private static void AnswerSetupDialog(string portName)
+        {
+            TestEnvironment.AnswerNextWindow<Intermet3050ASetupDialog>(dialog =>
+            {
+                ((ComboBox)TestEnvironment.Field(dialog, "comboBoxCOMPort")).Text = portName;
+                dialog.AcceptButton.PerformClick();
+            });
+        }
+
+        private static void Select3050A(MainForm form, string portName)
+        {
+            AnswerSetupDialog(portName);
+            ((ToolStripMenuItem)TestEnvironment.Field(form, "intermet3050AReceivingSystemToolStripMenuItem")).PerformClick();
+        }
+
+        private static void Signal(Process process, string signal)
+        {
+            using (Process kill = Process.Start(new ProcessStartInfo("kill", signal + " " + process.Id) { UseShellExecute = false }))
+                kill.WaitForExit();
+        }
+
         [Fact]
         public void Intermet3050ASourceDeliversThePacketsOfItsDataReplies()
         {
             List<byte[]> packets = TestEnvironment.SamplePackets();
-            List<string> lines = LinesFromSerialStandIn("intermet3050a.py", packets.Count, (form, portName) =>
+            List<string> lines = LinesFromSerialStandIn("intermet3050a.py", packets.Count, Select3050A);
+
+            Assert.Equal(packets.Select(TestEnvironment.Hex), lines);
+        }
+
+        [Fact]
+        public void Intermet3050AGoesOnPollingAfterTheReceiverStopsAnsweringForAWhile()
+        {
+            List<byte[]> packets = TestEnvironment.SamplePackets();
+            // Replies time out while the receiver is stopped, and so does the setup after them
+            List<string> lines = LinesFromSerialStandIn("intermet3050a.py", packets.Count, Select3050A, standIn =>
             {
-                TestEnvironment.AnswerNextWindow<Intermet3050ASetupDialog>(dialog =>
-                {
-                    ((ComboBox)TestEnvironment.Field(dialog, "comboBoxCOMPort")).Text = portName;
-                    dialog.AcceptButton.PerformClick();
-                });
-                ((ToolStripMenuItem)TestEnvironment.Field(form, "intermet3050AReceivingSystemToolStripMenuItem")).PerformClick();
+                Signal(standIn, "-STOP");
+                Thread.Sleep(3000);
+                Signal(standIn, "-CONT");
             });
 
             Assert.Equal(packets.Select(TestEnvironment.Hex), lines);
+        }
+
+        [Fact]
+        public void Intermet3050AThatAnswersBadlyIsRefusedAndItsPortReleased()
+        {
+            TestEnvironment.SamplePackets();
+            // The serial modem stand-in sends packet bytes, not the receiver's replies
+            (Process modem, string portName) = TestEnvironment.StartSerialStandIn("serialmodem.py", TestEnvironment.HomeFile("packets.bin"));
+            try
+            {
+                TestEnvironment.OnUi(() =>
+                {
+                    AnswerSetupDialog(portName);
+                    Assert.ThrowsAny<Exception>(() => new Intermet3050AReceiver(null, (type, list, copy) => { }, message => { }, message => { }));
+                });
+
+                // No file descriptor of this process is left on the port
+                using (Process find = Process.Start(new ProcessStartInfo("find", "/proc/" + Process.GetCurrentProcess().Id + "/fd -lname " + portName)
+                { UseShellExecute = false, RedirectStandardOutput = true }))
+                    Assert.Equal("", find.StandardOutput.ReadToEnd());
+            }
+            finally
+            {
+                modem.Kill();
+            }
         }
     }
 }

@@ -62,6 +62,26 @@ namespace SkySondeServer.Tests
             Assert.Equal((PacketType.IMET_54, TestEnvironment.Hex(frame.Skip(20))), received.Single());
         }
 
+        /// <summary>
+        /// Revision 2, whose CRC covers the 52 decoded bytes before it, and revision 3 with xdata
+        /// that is not Hamming-coded (no command frame) are each framed as one packet.
+        /// </summary>
+        [Theory]
+        [InlineData("--revision", "2")]
+        [InlineData("--xdata")]
+        public void IMet54FramesOfEachLayoutPassTheirChecks(params string[] options)
+        {
+            TestEnvironment.Signals(new[] { "imet54", TestEnvironment.HomeFile("layout.bin") }.Concat(options).ToArray());
+            byte[] frame = File.ReadAllBytes(TestEnvironment.HomeFile("layout.bin"));
+            List<string> received = new List<string>();
+            iMet54ByteProcessor byteProcessor = new iMet54ByteProcessor((type, list, copy) => received.Add(TestEnvironment.Hex(list)), null, null);
+
+            foreach (byte value in frame)
+                byteProcessor.ProcessByte(value);
+
+            Assert.Equal(TestEnvironment.Hex(frame.Skip(20)), received.Single());
+        }
+
         [Fact]
         public void ChromosomeFiltersDecodeAttenuatedNoisySamplesAndBadChromosomesAreRefused()
         {

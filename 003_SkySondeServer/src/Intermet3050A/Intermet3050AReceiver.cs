@@ -235,7 +235,16 @@ namespace SkySonde_Server.Intermet3050A
 
                 // Setup runs before the thread starts, so the thread never polls a receiver that
                 // has not been configured.
-                SendSetupCommands();
+                try
+                {
+                    SendSetupCommands();
+                }
+                catch
+                {
+                    // The constructor fails with this, leaving no instance to close the port later
+                    serialPort1.Close();
+                    throw;
+                }
             }
 
             // Start receive thread:
@@ -401,9 +410,19 @@ namespace SkySonde_Server.Intermet3050A
                     {
                         ReportStatus("Intermet 3050A communication error, will try and resume: " + e.Message);
                         ErrorStatusHandler.ReportStatus("Intermet 3050A communication error, will try and resume: " + e.ToString());
-                        // Protocol errors trigger a full re-setup. If that also throws, the
-                        // exception escapes to the outer catch and the thread ends.
-                        SendSetupCommands();
+                        // Protocol errors trigger a full re-setup, under the lock like every
+                        // exchange. If that also fails, the next pass tries again.
+                        try
+                        {
+                            lock (serialPort1)
+                            {
+                                SendSetupCommands();
+                            }
+                        }
+                        catch (Exception setupException)
+                        {
+                            ReportStatus("Intermet 3050A setup failed, will try again: " + setupException.Message);
+                        }
                     }
                     catch (Exception e)
                     {

@@ -164,8 +164,9 @@ namespace SkySonde_Server.RadiosondeByteProcessing
                 }
                 else //reset bytes found to 0
                 {
-                    // Any other byte breaks the alternating 00/55 run, and the count starts over.
+                    // Any other byte breaks the alternating 00/55 run, and both counts start over.
                     preambleBytesFound = 0;
+                    startValuesFound = 0;
                 }
             }
             // Updated for every byte, including bytes buffered into a frame.
@@ -318,11 +319,11 @@ namespace SkySonde_Server.RadiosondeByteProcessing
 
             //Validate CRC before asserting everything is right
             //Build data for CRC using 1 extra byte at the start (the revision)
-            var dataForCRC = new byte[packetBytes.Length + 1 - 6];
-            // The CRC input is the revision byte plus all but the last 6 decoded bytes: 1 + 50 =
-            // 51 bytes for a 56-byte packet, or 1 + 102 = 103 bytes with xdata.
+            var dataForCRC = new byte[packetOffset + 1];
+            // The CRC input is the revision byte plus every decoded byte before the CRC: 1 + 52 =
+            // 53 bytes for a 56-byte packet, or 1 + 102 = 103 bytes with xdata.
             dataForCRC[0] = revisionByte;
-            Array.Copy(packetBytes, 0, dataForCRC, 1, packetBytes.Length - 6);
+            Array.Copy(packetBytes, 0, dataForCRC, 1, packetOffset);
             var calculatedCRC = crcCalculator.ComputeHash(dataForCRC);
 
             //Add 1 to the first crc byte to match the value carried in the packet
@@ -364,7 +365,8 @@ namespace SkySonde_Server.RadiosondeByteProcessing
             }
             //Start with increment of 1 to skip revision byte
             var decodedFECBytes = new List<byte>();
-            for (int i = 1; i < packet.Count; i += 8)
+            // Only the 112 header bytes are coded here; any xdata after them is handled below.
+            for (int i = 1; i < REVISION_3_WITHOUT_XDATA_BYTES; i += 8)
             {
                 //Rotate the eight bits
                 var rotatedNibbles = RotateByteBlock(packet, i);

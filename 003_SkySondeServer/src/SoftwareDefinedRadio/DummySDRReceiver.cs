@@ -122,8 +122,10 @@ namespace SkySonde_Server.SoftwareDefinedRadio
         {
             for (int i = 0; i < bufferI.Count; i++)
             {
+                // Q takes its noise from the other end of the list, so I and Q get independent
+                // samples
                 float I = bufferI[i] * attenuationFactor + noiseFactor * randomBuffer[i];
-                float Q = bufferQ[i] * attenuationFactor + noiseFactor * randomBuffer[i];
+                float Q = bufferQ[i] * attenuationFactor + noiseFactor * randomBuffer[bufferI.Count - 1 - i];
 
                 ProcessSample(I, Q);
             }

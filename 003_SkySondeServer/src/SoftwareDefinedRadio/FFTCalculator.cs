@@ -181,7 +181,8 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 for (int i = 0; i < FFT_SIZE; i++)
                 {
                     double value = fftAverageAmplitudeBuffer[i] / (fftAverageCount);
-                    double decibelValue = 10.0 * Math.Log10(value);
+                    // The values are magnitudes, not powers, so 20 log10 gives dB
+                    double decibelValue = 20.0 * Math.Log10(value);
 
                     fftData.Add(fftFrequencyBuffer[i], decibelValue);
 

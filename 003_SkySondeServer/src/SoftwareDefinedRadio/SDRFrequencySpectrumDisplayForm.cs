@@ -331,15 +331,16 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             try
             {
                 // The process counter sums all cores, and its first NextValue reads 0.
-                PerformanceCounter pc = new PerformanceCounter("Process", "% Processor Time", Process.GetCurrentProcess().ProcessName);
-
-                while (!backgroundWorkerCPUUsage.CancellationPending)
+                using (PerformanceCounter pc = new PerformanceCounter("Process", "% Processor Time", Process.GetCurrentProcess().ProcessName))
                 {
-                    var cpuUsage = pc.NextValue();
-                    // Scales the reading to the whole machine. 200 on 8 cores shows 25.0 %.
-                    var messageText = $"Process CPU Usage: { cpuUsage / Environment.ProcessorCount:0.0} %";
-                    ShowStatus(messageText);
-                    Thread.Sleep(1000);
+                    while (!backgroundWorkerCPUUsage.CancellationPending)
+                    {
+                        var cpuUsage = pc.NextValue();
+                        // Scales the reading to the whole machine. 200 on 8 cores shows 25.0 %.
+                        var messageText = $"Process CPU Usage: { cpuUsage / Environment.ProcessorCount:0.0} %";
+                        ShowStatus(messageText);
+                        Thread.Sleep(1000);
+                    }
                 }
             }
             catch (Exception ex)

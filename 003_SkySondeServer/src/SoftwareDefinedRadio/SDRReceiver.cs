@@ -103,6 +103,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                         {
                             if (waveOut != null && waveOut.PlaybackState == PlaybackState.Playing)
                                 waveOut.Stop();
+                            waveOut?.Dispose();
 
                             // A new buffer and output device are built on each enable, at the AFSK
                             // post-decimation rate (31250 Hz, 16-bit mono), matching one sample
@@ -126,6 +127,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                             if (waveOut != null && waveOut.PlaybackState == PlaybackState.Playing)
                                 waveOut.Stop();
 
+                            waveOut?.Dispose();
                             waveOut = null;
                         }
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Timers;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -341,7 +342,8 @@ namespace SkySonde_Server.SoftwareDefinedRadio
 
         /// <summary>
         /// Set by SetLNAState and cleared in the gain callback on another thread, so it is
-        /// volatile. If no callback arrives, it stays set and blocks every later LNA change.
+        /// volatile. SetLNAState clears it itself when the gain call fails, since no callback
+        /// follows.
         /// </summary>
         volatile bool lnaStateChangePending = false;
         private mir_sdr_StreamCallback_t sdrplayStreamCallback;
@@ -586,8 +588,12 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 }
                 ReportMessage?.Invoke("Set decimation factor of " + decimationFactor);
                 // Example: 32 samples per packet with factor 64 gives 0 through integer division,
-                // and no callback packet matches that value.
+                // which no callback packet could match, so such a factor is refused.
                 samplesPerPacketAfterDecimation /= (int)decimationFactor;
+                if (samplesPerPacketAfterDecimation == 0)
+                {
+                    throw new Exception("Decimation factor " + decimationFactor + " is larger than the " + samplesPerPacket + " samples per packet");
+                }
             }
 
             // must be performed after streaminit
@@ -695,9 +701,10 @@ namespace SkySonde_Server.SoftwareDefinedRadio
 
         /// <summary>
         /// Returns false without changing anything when the state is unchanged, when a change is
-        /// still pending, or when SetGr fails. On failure after the flag is set,
-        /// lnaStateChangePending stays true.
+        /// still pending, or when SetGr fails. On failure the pending flag is cleared again. The
+        /// timer thread calls this too, so calls run one at a time.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool SetLNAState(int newLNAState)
         {
             if (newLNAState == current_LNAstate)
@@ -721,12 +728,13 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             if (err == mir_sdr_ErrT.mir_sdr_GainUpdateError)
             {
                 ReportMessage?.Invoke("Previous gain change wasn't completed before new setting, error");
-
+                lnaStateChangePending = false;
                 return false;
             }
             else if (err != mir_sdr_ErrT.mir_sdr_Success)
             {
                 ReportMessage?.Invoke("Set rsp gr failed: " + err);
+                lnaStateChangePending = false;
                 return false;
             }
 
