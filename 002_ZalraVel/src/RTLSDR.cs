@@ -268,10 +268,13 @@ namespace ZalraVel
         public override void CloseSDR()
         {
             // Cancelling first makes the blocking read return so Join can complete; the handle is
-            // closed only after the reader has exited.
+            // closed only after the reader has exited. There is no reader when the start failed
+            // before it, and the closed handle is cleared so a later failed start cannot close it
+            // again.
             rtlsdr_cancel_async(rtlDev);
-            thread.Join();
+            thread?.Join();
             rtlsdr_close(rtlDev);
+            rtlDev = IntPtr.Zero;
             ReportStatus?.Invoke("Stopped/closed RTL-SDR\r\n");
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using static ZalraVel.SDRplayNative;
 
 namespace ZalraVel
@@ -552,10 +553,11 @@ namespace ZalraVel
 
         /// <summary>
         /// Returns false without doing anything when the requested state is the current one or a
-        /// change is pending. The pending flag is set before the call so a concurrent timer tick is
-        /// refused. It is cleared either on failure or when the gain callback arrives. The range
-        /// 0..8 is not checked here.
+        /// change is pending. Calls run one at a time and the pending flag is set before the call,
+        /// so a concurrent timer tick is refused. It is cleared either on failure or when the gain
+        /// callback arrives. The range 0..8 is not checked here.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool SetLNAState(int newLNAState)
         {
             if (newLNAState == LNAState)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Timers;
@@ -231,8 +232,8 @@ namespace ZalraVel
         }
 
         /// <summary>
-        /// Teardown order is timer stop, Uninit, ReleaseDevice, Close. On Uninit failure the API is
-        /// still closed before throwing, but the device is not released.
+        /// Teardown order is timer stop, Uninit, ReleaseDevice, Close. On Uninit failure the device
+        /// is still released and the API closed before throwing.
         /// </summary>
         public override void CloseSDR()
         {
@@ -246,6 +247,7 @@ namespace ZalraVel
             sdrplay_api_ErrT err = sdrplay_api_Uninit(chosenDevice.dev);
             if (err != sdrplay_api_ErrT.sdrplay_api_Success)
             {
+                sdrplay_api_ReleaseDevice(ref chosenDevice);
                 sdrplay_api_Close();
                 throw new Exception(String.Format("sdrplay_api_Uninit failed: {0}",
                     Marshal.PtrToStringAnsi(sdrplay_api_GetErrorString(err))));
@@ -263,8 +265,10 @@ namespace ZalraVel
 
         /// <summary>
         /// Valid only after StartSDR; before that deviceParams.rxChannelA is IntPtr.Zero and
-        /// StructureToPtr fails.
+        /// StructureToPtr fails. Runs one at a time with the timer's LNA changes, which write the
+        /// same parameter structure.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public override void SetFrequency(double frequencyMHz)
         {
             rxParamsA.tunerParams.rfFreq.rfHz = frequencyMHz * 1e6;
@@ -326,7 +330,7 @@ namespace ZalraVel
                     sdrplay_api_Close();
                 }
                 nopencalls += 1;
-                if (nopencalls >= 5)
+                if (retOpenStatus != sdrplay_api_ErrT.sdrplay_api_Success && nopencalls >= 5)
                 {
                     throw new Exception("sdrplay_api_Open failed.  This may be due to an API version " +
                         "mismatch (expecting version " + 3.09f.ToString() + "), try installing the latest SDRplay " +
@@ -374,10 +378,10 @@ namespace ZalraVel
                 sdrplay_api_Close();
                 throw new Exception("sdrplay_api_GetDevices failed: " + Marshal.PtrToStringAnsi(sdrplay_api_GetErrorString(err)));
             }
-            // This path throws without unlocking or closing the API, unlike the GetDevices failure
-            // just above.
             if (ndev <= 0)
             {
+                sdrplay_api_UnlockDeviceApi();
+                sdrplay_api_Close();
                 throw new Exception("No SDRplay devices found, check connections and drivers");
             }
             ReportStatus?.Invoke(String.Format("Number of SDRplay devices found: {0:d}", ndev));
@@ -611,11 +615,13 @@ namespace ZalraVel
             err = sdrplay_api_GetDeviceParams(chosenDevice.dev, out devicePtr);
             if (err != sdrplay_api_ErrT.sdrplay_api_Success)
             {
+                sdrplay_api_ReleaseDevice(ref chosenDevice);
                 sdrplay_api_Close();
                 throw new Exception("sdrplay_api_GetDeviceParams failed: " + Marshal.PtrToStringAnsi(sdrplay_api_GetErrorString(err)));
             }
             if (devicePtr == IntPtr.Zero)
             {
+                sdrplay_api_ReleaseDevice(ref chosenDevice);
                 sdrplay_api_Close();
                 throw new Exception("sdrplay_api_GetDeviceParams returned NULL deviceParams pointer");
             }
@@ -625,6 +631,7 @@ namespace ZalraVel
             deviceParams = Marshal.PtrToStructure<sdrplay_api_DeviceParamsT>(devicePtr);
             if (deviceParams.devParams == IntPtr.Zero || deviceParams.rxChannelA == IntPtr.Zero)
             {
+                sdrplay_api_ReleaseDevice(ref chosenDevice);
                 sdrplay_api_Close();
                 throw new Exception("NULL dev params");
             }
@@ -738,8 +745,7 @@ namespace ZalraVel
                 if (err == sdrplay_api_ErrT.sdrplay_api_StartPending)  
                 {
                     // Waits up to ten seconds for the master initialised event. If it never
-                    // arrives, the loop ends without throwing and startup continues as if Init had
-                    // succeeded.
+                    // arrives, the device is released and the start fails.
                     for (int cnt = 0; cnt < 10; cnt++)
                     {
                         Thread.Sleep(1000);
@@ -754,6 +760,8 @@ namespace ZalraVel
                             }
                             else
                             {
+                                sdrplay_api_ReleaseDevice(ref chosenDevice);
+                                sdrplay_api_Close();
                                 throw new Exception(String.Format("sdrplay_api_Init failed after master init: {0}",
                                     Marshal.PtrToStringAnsi(sdrplay_api_GetErrorString(err))));
                             }
@@ -761,11 +769,18 @@ namespace ZalraVel
                         {
                             ReportStatus?.Invoke("Waiting for master to initialise");
                         }
-                    }                            
+                    }
+                    if (err != sdrplay_api_ErrT.sdrplay_api_Success)
+                    {
+                        sdrplay_api_ReleaseDevice(ref chosenDevice);
+                        sdrplay_api_Close();
+                        throw new Exception("sdrplay_api_Init: the master did not initialise within ten seconds");
+                    }
                 } else
                 {
                     // The last error is fetched before Close, as closing the API may discard it.
                     IntPtr lastErrPtr = sdrplay_api_GetLastError(IntPtr.Zero);
+                    sdrplay_api_ReleaseDevice(ref chosenDevice);
                     sdrplay_api_Close();
                     if (lastErrPtr != IntPtr.Zero)
                     {
@@ -837,8 +852,9 @@ namespace ZalraVel
 
         /// <summary>
         /// Returns false only for an unchanged state. A failed driver update still records the new
-        /// state and returns true.
+        /// state and returns true. The timer thread calls this too, so calls run one at a time.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool SetLNAState(int newLNAState)
         {
             if (newLNAState == LNAState)
@@ -875,8 +891,9 @@ namespace ZalraVel
 
         /// <summary>
         /// Only the RSP2 and RSPdx can switch. Other models return without changing AntennaPort,
-        /// reporting only an error.
+        /// reporting only an error. Runs one at a time with the timer's LNA changes.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void SetAntennaType(Antenna newAntenna)
         {
             if (chosenDevice.hwVer == 1)  // RSP1
