@@ -92,11 +92,9 @@ namespace RadiosondeParsingLibrary
 
             // Example: (0, 0) and (0, 90) give a = 0 and b = 1, so the midpoint is latitude 0 and
             // longitude 45.
-            double finalLat = Math.Atan2(Math.Sin(lat1 * DEGREES_TO_RADIANS) + Math.Sin(lat2 * DEGREES_TO_RADIANS),
-                                         Math.Sqrt(Math.Pow(Math.Cos(lat1 * DEGREES_TO_RADIANS) + a, 2) + Math.Pow(b, 2))) * RADIANS_TO_DEGREES;
-            double finalLon = lon1 + Math.Atan2(b, Math.Cos(lat1 * DEGREES_TO_RADIANS) + a) * RADIANS_TO_DEGREES;
-            midLat = finalLat;
-            midLon = finalLon;
+            midLat = Math.Atan2(Math.Sin(lat1 * DEGREES_TO_RADIANS) + Math.Sin(lat2 * DEGREES_TO_RADIANS),
+                                Math.Sqrt(Math.Pow(Math.Cos(lat1 * DEGREES_TO_RADIANS) + a, 2) + Math.Pow(b, 2))) * RADIANS_TO_DEGREES;
+            midLon = lon1 + Math.Atan2(b, Math.Cos(lat1 * DEGREES_TO_RADIANS) + a) * RADIANS_TO_DEGREES;
 
         }
 
@@ -299,10 +297,10 @@ namespace RadiosondeParsingLibrary
 
             // Both vapour pressure functions take the temperature in °C and work in kelvin.
             T += 273.15;
-            double Temp = c1 / T + c2 + c3 * T + c4 * Math.Pow(T, 2) + c5 * Math.Pow(T, 3) + c6 * Math.Log(T);
+            double logP = c1 / T + c2 + c3 * T + c4 * Math.Pow(T, 2) + c5 * Math.Pow(T, 3) + c6 * Math.Log(T);
             // Worked example: t = 0 °C gives exp(6.416) / 100, about 6.11. Callers must therefore
             // give pressure in the same unit as this result.
-            return Math.Exp(Temp) / 100;
+            return Math.Exp(logP) / 100;
         }
 
 
@@ -331,19 +329,18 @@ namespace RadiosondeParsingLibrary
         // a 4 digit integer that is the PPD. This appears to be the scheme used in the AIR sonde as well.
         public static int IntFromLSBHexString(string str)
         {
-            string workingStr = str;
             int retVal = 0;
             int bitsRead = 0;
 
-            while (workingStr.Length >= 2)
+            while (str.Length >= 2)
             {
                 // The first hex pair becomes the lowest byte. For example "D1FF" gives 0xD1 | 0xFF
                 // << 8 = 0xFFD1 = 65489. A trailing odd character is ignored.
-                int curInt = byte.Parse(workingStr.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
+                int curInt = byte.Parse(str.Substring(0, 2), System.Globalization.NumberStyles.HexNumber);
                 curInt = curInt << bitsRead;
                 retVal |= curInt;
                 bitsRead += 8;
-                workingStr = workingStr.Substring(2);
+                str = str.Substring(2);
             }
 
             return retVal;

@@ -71,7 +71,7 @@ namespace RadiosondeParsingLibrary
             // we use matrices for the calculations.
             Matrix<float> x = matrixBuilder.Dense(8,1);
             for (int i = 0; i < 8; i++)
-                x[i, 0] = (((1 << i) & (int)data) == 0) ? 0 : 1;
+                x[i, 0] = (((1 << i) & data) == 0) ? 0 : 1;
 
             // Decode algorithm using the Hamming8/4 code with a parity check matrix H.
             Matrix<float> S = H.Multiply(x);
@@ -136,7 +136,7 @@ namespace RadiosondeParsingLibrary
             // parity), so the data bits are 1, 2, 3 and 5 (masks 0x02, 0x04, 0x08, 0x20), taken
             // in column order as result bits 3 to 0. For example 0xFF gives 0x0F. The masks must
             // change if the bit layout of H changes.
-            return (byte)((((((0 | (((0b00000010 & (int)data) == 0) ? 0 : 1) << 1) | (((0b00000100 & (int)data) == 0) ? 0 : 1)) << 1) | (((0b00001000 & (int)data) == 0) ? 0 : 1)) << 1) | (((0b00100000 & (int)data) == 0) ? 0 : 1));
+            return (byte)((((((0 | (((0b00000010 & data) == 0) ? 0 : 1) << 1) | (((0b00000100 & data) == 0) ? 0 : 1)) << 1) | (((0b00001000 & data) == 0) ? 0 : 1)) << 1) | (((0b00100000 & data) == 0) ? 0 : 1));
         }
 
         // modulus operator for floating point values - needed because % keeps the sign
