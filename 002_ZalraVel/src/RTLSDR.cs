@@ -237,9 +237,8 @@ namespace ZalraVel
         public override void StartSDR()
         {
             InitSDR();
-            double frequencyMHz = FrequencyMHz;
             // MHz is converted to Hz and truncated to uint; 403.5 MHz becomes 403500000.
-            if (rtlsdr_set_center_freq(rtlDev, (uint) (frequencyMHz * 1000000)) != 0)
+            if (rtlsdr_set_center_freq(rtlDev, (uint) (FrequencyMHz * 1000000)) != 0)
                 throw new Exception("Could not set center frequency\r\n");
             ReportStatus?.Invoke("Center freq: " + rtlsdr_get_center_freq(rtlDev) + "\r\n");
 

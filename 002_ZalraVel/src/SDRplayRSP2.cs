@@ -123,7 +123,7 @@ namespace ZalraVel
         {
             try
             {
-                SamplesAvailable((short*)xi, (short*)xq, (uint)numSamples);
+                SamplesAvailable(xi, xq, numSamples);
             }
             catch (Exception E)
             {
@@ -140,7 +140,7 @@ namespace ZalraVel
         private void GainChangeCallbackFunction(uint gRdB, uint lnaGRdB, IntPtr cbContext)
         {
             DateTime currMsgDate = DateTime.UtcNow;
-            if (gRdB == 0x80000001)
+            if (gRdB == mir_sdr_ADC_OVERLOAD_DETECTED)
             {
                 //ADC overload
                 mir_sdr_GainChangeCallbackMessageReceived();
@@ -153,7 +153,7 @@ namespace ZalraVel
                     prevMessageDate = currMsgDate;
                 }
             }
-            else if (gRdB == 0x80000002)
+            else if (gRdB == mir_sdr_ADC_OVERLOAD_CORRECTED)
             {
                 //ADC overload corrected
                 mir_sdr_GainChangeCallbackMessageReceived();
@@ -164,7 +164,7 @@ namespace ZalraVel
                     prevMessageDate = currMsgDate;
                 }
             }
-            else if (gRdB < 0x80000000) //valid if < 0x80000000
+            else if (gRdB < mir_sdr_GAIN_MESSAGE_START_ID) //valid if < 0x80000000
             { //all other message are gains
                 // IFgRdB is always updated, even when the status message is throttled. The auto
                 // LNA timer reads this value to decide when to step the LNA state.
@@ -429,7 +429,7 @@ namespace ZalraVel
             }
             // This is a separate if, not else-if. Both limits cannot be met at once because IFgRdB
             // is a single value.
-            if (IFgRdB >= (59))
+            if (IFgRdB >= 59)
             {
                 int candidateLNAState = LNAState + 1;  //increase the lnastate to decrease the gain
                 if (candidateLNAState > 8)  //rsp2: 0-8
@@ -573,8 +573,7 @@ namespace ZalraVel
 
             lnaStateChangePending = true;
             // Holds the previous state so it can be restored if the device rejects the change.
-            // Despite the name, it is the old value, not the new one.
-            int candidateLNAState = LNAState;
+            int previousLNAState = LNAState;
             LNAState = newLNAState;
             mir_sdr_ErrT res = mir_sdr_RSP_SetGr(IFgRdB, //no change in IF
                 LNAState,  //update the lnastate
@@ -584,7 +583,7 @@ namespace ZalraVel
             {
                 ReportStatus?.Invoke("Previous gain change wasn't completed before new setting, error");
                 //revert
-                LNAState = candidateLNAState;
+                LNAState = previousLNAState;
                 lnaStateChangePending = false;
                 return false;
             }
@@ -592,7 +591,7 @@ namespace ZalraVel
             {
                 ReportStatus?.Invoke("Set rsp gr failed: " + res);
                 //revert
-                LNAState = candidateLNAState;
+                LNAState = previousLNAState;
                 lnaStateChangePending = false;
                 return false;
             }

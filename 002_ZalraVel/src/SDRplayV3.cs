@@ -650,7 +650,7 @@ namespace ZalraVel
             // bandwidth
             rxParamsA.tunerParams.bwType = IFFilterBandwidth;
             // IF mode
-            rxParamsA.tunerParams.ifType = (UseLowIFAndDownconvert == true ? sdrplay_api_If_kHzT.sdrplay_api_IF_450 : sdrplay_api_If_kHzT.sdrplay_api_IF_Zero); ;
+            rxParamsA.tunerParams.ifType = (UseLowIFAndDownconvert == true ? sdrplay_api_If_kHzT.sdrplay_api_IF_450 : sdrplay_api_If_kHzT.sdrplay_api_IF_Zero);
             // LO mode
             rxParamsA.tunerParams.loMode = sdrplay_api_LoModeT.sdrplay_api_LO_Auto;
             // manual gain in dB (0 - 59)
