@@ -130,12 +130,12 @@ namespace SkySonde_Server
                             return;
                         // BeginInvoke queues the append on the GUI thread without blocking the
                         // reporting thread. false selects the normal color and true selects red.
-                        this.BeginInvoke(new UsefulDelegates.ReportMessageBoolDelegate(RichTextBoxStatusAppend_NOT_TREAD_SAFE), message, false);
+                        this.BeginInvoke(new UsefulDelegates.ReportMessageBoolDelegate(RichTextBoxStatusAppend_NOT_THREAD_SAFE), message, false);
                     }
                     else
                     {
                         // We're on the GUI thread
-                        RichTextBoxStatusAppend_NOT_TREAD_SAFE(message, false);
+                        RichTextBoxStatusAppend_NOT_THREAD_SAFE(message, false);
                     }
                 };
                 ErrorStatusHandler.CallbackShowErrorMessage = (string message) =>
@@ -149,12 +149,12 @@ namespace SkySonde_Server
                         // We're on the worker thread - call this function again, but on the GUI thread
                         if (!IsHandleCreated)
                             return;
-                        this.BeginInvoke(new UsefulDelegates.ReportMessageBoolDelegate(RichTextBoxStatusAppend_NOT_TREAD_SAFE), message, true);
+                        this.BeginInvoke(new UsefulDelegates.ReportMessageBoolDelegate(RichTextBoxStatusAppend_NOT_THREAD_SAFE), message, true);
                     }
                     else
                     {
                         // We're on the GUI thread
-                        RichTextBoxStatusAppend_NOT_TREAD_SAFE(message, true);
+                        RichTextBoxStatusAppend_NOT_THREAD_SAFE(message, true);
                     }
                 };
 
@@ -380,7 +380,7 @@ namespace SkySonde_Server
         /// <summary>
         /// Automatically clear rich text box when it reaches some specified size
         /// </summary>
-        void RichTextBoxStatusAppend_NOT_TREAD_SAFE(string message, bool isError)
+        void RichTextBoxStatusAppend_NOT_THREAD_SAFE(string message, bool isError)
         {
             // Automatically clear when the status Message text box reaches some maximum size
             if (richTextBoxStatus.Text.Length > 100000)
@@ -578,7 +578,7 @@ namespace SkySonde_Server
         /// </summary>
         void signalStrengthUpdateTimer_Tick(object sender, EventArgs e)
         {
-            uint ptuReceivedEnd = 0;
+            uint ptuReceivedCount = 0;
             // The same list is written from the thread that delivers packets. If the lock is not
             // obtained within one second, this tick leaves the display unchanged.
             if (Monitor.TryEnter(ptuReceivedDateTimeList, 1000))
@@ -600,17 +600,17 @@ namespace SkySonde_Server
                         // oldest entry to timer jitter.
                         for (int i = ptuReceivedDateTimeList.Count() - 1; i >= 0; --i)
                             if ((nowDateTimeUTC - ptuReceivedDateTimeList[i]).TotalSeconds <= PTU_RECEIVED_SECONDS_BACK_THRESHOLD)
-                                ++ptuReceivedEnd;
+                                ++ptuReceivedCount;
 
                         // Update the label on the bottom of the window
-                        toolStripStatusLabel1.Text = String.Format("PTU(X) Received/Expected: {0:d}/{1:d}", ptuReceivedEnd, PTU_RECEIVED_MAX_COUNT);
+                        toolStripStatusLabel1.Text = String.Format("PTU(X) Received/Expected: {0:d}/{1:d}", ptuReceivedCount, PTU_RECEIVED_MAX_COUNT);
 
                         // Only update the progress bar if it's necessary (prevent constant UI updates)
-                        if (signalStrengthControl1.SignalValue != ptuReceivedEnd)
+                        if (signalStrengthControl1.SignalValue != ptuReceivedCount)
                         {
                             signalStrengthControl1.MaxValue = PTU_RECEIVED_MAX_COUNT;
                             signalStrengthControl1.MinValue = 0;
-                            signalStrengthControl1.SignalValue = ptuReceivedEnd;
+                            signalStrengthControl1.SignalValue = ptuReceivedCount;
                             signalStrengthControl1.Invalidate();
                         }
                     }
@@ -1068,56 +1068,56 @@ namespace SkySonde_Server
         {
             // Lamps are 30 px circles spaced 30 + 27 = 57 px apart starting at x = 22, so their
             // left edges sit at 22, 79, 136, 193 and 250, lining up with the labels above them.
-            int ptuRadius = 30;
-            int ptuxBaseX = 22;
+            int lampDiameter = 30;
+            int lampBaseX = 22;
             int horizDelta = 27;
 
             // PTU
             Brush brush = Brushes.Red;
             Pen pen = Pens.Red;
             if (ptuReceived)
-                e.Graphics.FillEllipse(brush, new Rectangle(ptuxBaseX, 0, ptuRadius, ptuRadius));
+                e.Graphics.FillEllipse(brush, new Rectangle(lampBaseX, 0, lampDiameter, lampDiameter));
             else
-                e.Graphics.DrawEllipse(pen, new Rectangle(ptuxBaseX, 0, ptuRadius, ptuRadius));
+                e.Graphics.DrawEllipse(pen, new Rectangle(lampBaseX, 0, lampDiameter, lampDiameter));
 
             // PTUX
             brush = Brushes.Green;
             pen = Pens.Green;
             if (ptuxReceived)
-                e.Graphics.FillEllipse(brush, new Rectangle(ptuxBaseX + ptuRadius + horizDelta, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.FillEllipse(brush, new Rectangle(lampBaseX + lampDiameter + horizDelta, 0,
+                                                            lampDiameter, lampDiameter));
             else
-                e.Graphics.DrawEllipse(pen, new Rectangle(ptuxBaseX + ptuRadius + horizDelta, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.DrawEllipse(pen, new Rectangle(lampBaseX + lampDiameter + horizDelta, 0,
+                                                            lampDiameter, lampDiameter));
 
             // GPS
             brush = Brushes.Black;
             pen = Pens.Black;
             if (gpsReceived)
-                e.Graphics.FillEllipse(brush, new Rectangle(ptuxBaseX + ptuRadius * 2 + horizDelta * 2, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.FillEllipse(brush, new Rectangle(lampBaseX + lampDiameter * 2 + horizDelta * 2, 0,
+                                                            lampDiameter, lampDiameter));
             else
-                e.Graphics.DrawEllipse(pen, new Rectangle(ptuxBaseX + ptuRadius * 2 + horizDelta * 2, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.DrawEllipse(pen, new Rectangle(lampBaseX + lampDiameter * 2 + horizDelta * 2, 0,
+                                                            lampDiameter, lampDiameter));
             // GPSX
             brush = Brushes.Orange;
             pen = Pens.Orange;
             if (gpsxReceived)
-                e.Graphics.FillEllipse(brush, new Rectangle(ptuxBaseX + ptuRadius * 3 + horizDelta * 3, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.FillEllipse(brush, new Rectangle(lampBaseX + lampDiameter * 3 + horizDelta * 3, 0,
+                                                            lampDiameter, lampDiameter));
             else
-                e.Graphics.DrawEllipse(pen, new Rectangle(ptuxBaseX + ptuRadius * 3 + horizDelta * 3, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.DrawEllipse(pen, new Rectangle(lampBaseX + lampDiameter * 3 + horizDelta * 3, 0,
+                                                            lampDiameter, lampDiameter));
 
             // XDATA
             brush = Brushes.Purple;
             pen = Pens.Purple;
             if (xdataReceived)
-                e.Graphics.FillEllipse(brush, new Rectangle(ptuxBaseX + ptuRadius * 4 + horizDelta * 4, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.FillEllipse(brush, new Rectangle(lampBaseX + lampDiameter * 4 + horizDelta * 4, 0,
+                                                            lampDiameter, lampDiameter));
             else
-                e.Graphics.DrawEllipse(pen, new Rectangle(ptuxBaseX + ptuRadius * 4 + horizDelta * 4, 0,
-                                                            ptuRadius, ptuRadius));
+                e.Graphics.DrawEllipse(pen, new Rectangle(lampBaseX + lampDiameter * 4 + horizDelta * 4, 0,
+                                                            lampDiameter, lampDiameter));
         }
         
         /// <summary>

@@ -28,21 +28,21 @@ namespace SkySonde_Server
             var p = Pens.Black;
             var b = new SolidBrush(DisplayColor);
 
-            var x = 2;
-            var y = 2;
+            var left = 2;
+            var top = 2;
             // The bar runs horizontally, so its length comes from Width and its thickness from
             // Height, each inset 2 px inside the border.
-            var height = Width - 4;
-            var eachWidth = Height - 4;
+            var length = Width - 4;
+            var thickness = Height - 4;
              
             // For example, Min 0, Max 100, Signal 25 and Width 204 give 0.25 * 200 = 50 px.
-            var displayHeight = (SignalValue - MinValue) / (MaxValue - MinValue) * height;
-            if (displayHeight < 0) displayHeight = 0;
-            if (displayHeight > height) displayHeight = height;
+            var displayLength = (SignalValue - MinValue) / (MaxValue - MinValue) * length;
+            if (displayLength < 0) displayLength = 0;
+            if (displayLength > length) displayLength = length;
 
-            g.FillRectangle(b, (int)(y), (int)(x), (int)displayHeight, eachWidth);
+            g.FillRectangle(b, left, top, (int)displayLength, thickness);
             b.Dispose();
-            g.DrawRectangle(p, (int)(y), (int)(x), (int)height, eachWidth);
+            g.DrawRectangle(p, left, top, length, thickness);
         }
     }
 }

@@ -193,11 +193,11 @@ namespace SkySonde_Server.AudioModem
                     short sample = (short)((e.Buffer[i + 1] << 8) | e.Buffer[i + 0]);
 
                     // Mark/Space reception
-                    double result1 = Math.Abs(filterMark.FilterValue(sample));
-                    double result2 = Math.Abs(filterSpace.FilterValue(sample));
+                    double result1200 = Math.Abs(filterMark.FilterValue(sample));
+                    double result2200 = Math.Abs(filterSpace.FilterValue(sample));
 
                     // Set up beginning of each First In queues.
-                    averageWindow1200.Enqueue(result1);
+                    averageWindow1200.Enqueue(result1200);
 
                     // The window is trimmed to one bit time (40 samples). This gives a moving
                     // average of the rectified filter output over one bit.
@@ -206,7 +206,7 @@ namespace SkySonde_Server.AudioModem
                         averageWindow1200.Dequeue();  // Remove the oldest values
                     }
 
-                    averageWindow2200.Enqueue(result2);
+                    averageWindow2200.Enqueue(result2200);
 
                     while (averageWindow2200.Count > bitWidthInSamples)
                     {
@@ -214,11 +214,11 @@ namespace SkySonde_Server.AudioModem
                     }
 
                     // Filter output values
-                    result1 = averageWindow1200.Sum() / averageWindow1200.Count;
-                    result2 = averageWindow2200.Sum() / averageWindow2200.Count;
+                    result1200 = averageWindow1200.Sum() / averageWindow1200.Count;
+                    result2200 = averageWindow2200.Sum() / averageWindow2200.Count;
 
                     // Demodulation
-                    byte demodulatedBit = (result1 > result2) ? (byte)1 : (byte)0;
+                    byte demodulatedBit = (result1200 > result2200) ? (byte)1 : (byte)0;
 
                     byte byteReceived = 0;
 

@@ -6,7 +6,7 @@ namespace SkySonde_Server.Intermet3050A
 {
     public partial class Intermet3050AControlForm : Form
     {
-        private delegate void SetSingalStrengthDelegate(float signalStr);
+        private delegate void SetSignalStrengthDelegate(float signalStr);
         public delegate void SetFrequencyDelegate(double frequency);
         public SetFrequencyDelegate SetFrequency { get; set; }
         public Intermet3050AControlForm()
@@ -36,7 +36,7 @@ namespace SkySonde_Server.Intermet3050A
             // without blocking the caller.
             if (signalStrengthControl1.InvokeRequired)
             {
-                signalStrengthControl1.BeginInvoke(new SetSingalStrengthDelegate(this.SetSignalStrength), signalStr);
+                signalStrengthControl1.BeginInvoke(new SetSignalStrengthDelegate(this.SetSignalStrength), signalStr);
                 return;
             }
             // Skips the relabel and redraw when the value has not changed.

@@ -481,12 +481,12 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 if ((decimCountBFSK++ % 8) == 0) //Decimate, bitrate / historical length isn't *equal* (though close).  Final rate is oversampled
                 {
                     //BFSK: Decimate and send to the software UART for processing if it is done
-                    float len = averageWindowBFSK.ComputeAverage();
+                    float averageBFSK = averageWindowBFSK.ComputeAverage();
 
                     byte lastBit = 1;
                     // A negative average discriminator output is read as bit 0, and zero or
                     // positive as 1.
-                    if (len < 0.0f)
+                    if (averageBFSK < 0.0f)
                         lastBit = 0;
 
                     byte singleByte = 0;
@@ -547,8 +547,8 @@ namespace SkySonde_Server.SoftwareDefinedRadio
 
                                 // The discriminator value is cast to short without scaling, so it
                                 // plays at its raw amplitude.
-                                byte[] sampleAfter1200bytes = BitConverter.GetBytes((short)(discriminatedFreqAdjusted));
-                                bwp.AddSamples(sampleAfter1200bytes, 0, 2);
+                                byte[] audioSampleBytes = BitConverter.GetBytes((short)(discriminatedFreqAdjusted));
+                                bwp.AddSamples(audioSampleBytes, 0, 2);
                             }
                             catch (Exception ex)
                             {

@@ -78,8 +78,8 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 //Make sure the RTL-SDR file is in the build directory
                 if (!System.IO.File.Exists("rtlsdr.dll"))
                 {
-                    RTLSDRDownloadDialog results = new RTLSDRDownloadDialog();
-                    results.ShowDialog();
+                    RTLSDRDownloadDialog downloadDialog = new RTLSDRDownloadDialog();
+                    downloadDialog.ShowDialog();
                     throw new Exception("Missing RTL-SDR DLL file, manually download it from osmocom and restart SkySonde Server");
                 }
 
