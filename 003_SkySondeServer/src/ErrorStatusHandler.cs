@@ -103,8 +103,7 @@ namespace SkySonde_Server
         private static string TimestampUTC()
         {
             DateTime utcTime = DateTime.UtcNow;
-            string res = string.Format("[{0:d4}/{1:d2}/{2:d2} {3:d2}:{4:d2}:{5:d2} UTC] ", utcTime.Year, utcTime.Month, utcTime.Day, utcTime.Hour, utcTime.Minute, utcTime.Second);
-            return res;
+            return string.Format("[{0:d4}/{1:d2}/{2:d2} {3:d2}:{4:d2}:{5:d2} UTC] ", utcTime.Year, utcTime.Month, utcTime.Day, utcTime.Hour, utcTime.Minute, utcTime.Second);
         }
 
         /// <summary>

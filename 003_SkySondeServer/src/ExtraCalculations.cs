@@ -104,8 +104,7 @@ namespace SkySonde_Server
         /// </summary>
         public static int IntFromMSBHexString(string str)
         {
-            int n = int.Parse(str, System.Globalization.NumberStyles.HexNumber);
-            return n;
+            return int.Parse(str, System.Globalization.NumberStyles.HexNumber);
         }
 
         /// <summary>

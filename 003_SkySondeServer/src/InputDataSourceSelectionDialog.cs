@@ -31,7 +31,7 @@ namespace SkySonde_Server
         {
             this.InitializeComponent();
             // The port box stays disabled unless the serial modem is the source.
-            this.textBoxCOMPort.Enabled = false; ;
+            this.textBoxCOMPort.Enabled = false;
 
             switch (initialDataSource)
             {
@@ -72,7 +72,7 @@ namespace SkySonde_Server
             if (this.radioButtonSDRplay.Checked)
             {
                 this.SelectedInputDataSource = MainForm.InputDataSource.SDRplay;
-                this.ShowMessage($"SDRplay (all models): a professional software-defined radio with high-quality filters, amplifiers, and ADCs.  All SDRplay models as of April 2020 are supported, though only the RSP2, RSP2pro, and RSPdx have been tested.");
+                this.ShowMessage("SDRplay (all models): a professional software-defined radio with high-quality filters, amplifiers, and ADCs.  All SDRplay models as of April 2020 are supported, though only the RSP2, RSP2pro, and RSPdx have been tested.");
             }
         }
 

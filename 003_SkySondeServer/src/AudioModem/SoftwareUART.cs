@@ -55,7 +55,7 @@ namespace SkySonde_Server.AudioModem
                             for (int i = 1; i <= 8; i++)
                             {
                                 byteValue = (byte)(byteValue >> 1);
-                                byteValue = (byte)(byteValue | ((byte)(bitList[i] << 7)));
+                                byteValue = (byte)(byteValue | (bitList[i] << 7));
                             }
                             //got what we wanted - return the decoded byte
                             startConditionFound = false;

@@ -97,9 +97,8 @@ namespace SkySonde_Server.Intermet3050A
 
                 //Add the command
                 //MessageBytes now contains 6 bytes: 0x02, 'R', ~'R', '0', length
-                char[] charArray = command.ToCharArray();
                 // Each char is sent as a single byte, so the command has to be ASCII.
-                foreach (char c in charArray)
+                foreach (char c in command)
                 {
                     //checksum is simply XOR of all bytes
                     thisChecksum = (byte) (thisChecksum ^ c);
@@ -108,7 +107,7 @@ namespace SkySonde_Server.Intermet3050A
 
                 // Add checksum
                 //MessageBytes now contains 0x02, 'R', ~'R', '0', length, payload, checksum
-                MessageBytes.Add((byte)thisChecksum);
+                MessageBytes.Add(thisChecksum);
 
                 byte[] fullMessage = MessageBytes.ToArray();
 
@@ -355,8 +354,6 @@ namespace SkySonde_Server.Intermet3050A
         {
             try
             {
-                CancellationToken cancellationToken = cancellationTokenSource.Token;
-
                 while (!cancellationTokenSource.IsCancellationRequested)
                 {
                     try

@@ -60,7 +60,6 @@ namespace SkySonde_Server.RadiosondeByteProcessing
 
         public override void ProcessByte(byte byteValue)
         {
-            var byteStr = string.Format("{0:X2}", byteValue);
             //Check for IMET-54 packet
             //Use the pre-amble and start of data bytes to find it
             if (packetFound)
@@ -198,7 +197,7 @@ namespace SkySonde_Server.RadiosondeByteProcessing
                     throw new Exception("High nibble too large");
                 }
 
-                byte byteValue = (byte)loNibble;
+                byte byteValue = loNibble;
                 byteValue |= (byte)(hiNibble << 4);
                 ret.Add(byteValue);
             }
@@ -314,9 +313,6 @@ namespace SkySonde_Server.RadiosondeByteProcessing
             var crcBytesFirst4 = new byte[4];
             Array.Copy(packetBytes, packetOffset, crcBytesFirst4, 0, 4);
 
-            var crcStr = string.Format("{0:X2} {1:X2} {2:X2} {3:X2}", crcBytesFirst4[0], crcBytesFirst4[1], crcBytesFirst4[2], crcBytesFirst4[3]);
-
-
             //Validate CRC before asserting everything is right
             //Build data for CRC using 1 extra byte at the start (the revision)
             var dataForCRC = new byte[packetOffset + 1];
@@ -413,7 +409,6 @@ namespace SkySonde_Server.RadiosondeByteProcessing
             var authHeaderLength = gpsAuthHeader[0];
             var crcBytesFirst4 = new byte[4];
             Array.Copy(packetBytes, packetOffset, crcBytesFirst4, 0, 4);
-            var crcStr = string.Format("{0:X2} {1:X2} {2:X2} {3:X2}", crcBytesFirst4[0], crcBytesFirst4[1], crcBytesFirst4[2], crcBytesFirst4[3]);
 
             //don't advance packet offset
 

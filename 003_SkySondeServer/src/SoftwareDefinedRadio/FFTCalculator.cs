@@ -200,7 +200,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
                 if (stopwatch.IsRunning)
                 {
                     stopwatch.Stop();
-                    elapsedMilliseconds = (double)stopwatch.ElapsedMilliseconds;
+                    elapsedMilliseconds = stopwatch.ElapsedMilliseconds;
                 }
 
                 // The delegate is read again here because on the worker thread it may have been

@@ -315,7 +315,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             double iMetBaudRate = 1200;
 
             //How many physical samples does one UART bit constitute
-            int samplesPerSymbolAFSK = (int)Math.Round((double)afskSampleRatePostDecim / iMetBaudRate, 0); //31250/1200 in this case due to 500k final sample rate accounting for 16 decim
+            int samplesPerSymbolAFSK = (int)Math.Round(afskSampleRatePostDecim / iMetBaudRate, 0); //31250/1200 in this case due to 500k final sample rate accounting for 16 decim
             
             //Setup the software UART
             softwareUARTiMet1 = new AudioModem.SoftwareUART(samplesPerSymbolAFSK);
@@ -328,7 +328,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             double iMetBaudRateBFSK = 4800;
             // 500000 / 4800 = 104.17, which rounds to 104. This window runs at the full radio
             // rate, because Push happens before the decimation by 8.
-            int samplesPerSymbol = (int)Math.Round((double)ExpectedSampleRate / iMetBaudRateBFSK, 0); // 500k/4800 in this case
+            int samplesPerSymbol = (int)Math.Round(ExpectedSampleRate / iMetBaudRateBFSK, 0); // 500k/4800 in this case
 
             //Moving average window to remove jitter for BFSK, one symbol long at the radio sample rate
             averageWindowBFSK = new ExtraCalculations.MovingAverageFastFloatWithDoubleAccum(samplesPerSymbol);
@@ -336,7 +336,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             //Setup BFSK demodulator
 
             //How many physical samples does one UART bit constitute, based on sample rate actual of 500k after hardware/software combined decimation
-            int samplesPerSymbolBFSK = (int)Math.Round((double)bfskSampleRatePostDecim / iMetBaudRateBFSK, 0); //62500/4800 in this case due to 500k final sample rate accounting for 8 decim
+            int samplesPerSymbolBFSK = (int)Math.Round(bfskSampleRatePostDecim / iMetBaudRateBFSK, 0); //62500/4800 in this case due to 500k final sample rate accounting for 8 decim
             softwareUARTiMet54 = new AudioModem.SoftwareUART(samplesPerSymbolBFSK);
             
         }
@@ -466,7 +466,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             Q = (float)preDiscrimFilterQ.Process(Q);
             //I and Q are now low-pass filtered
 
-            float discriminatedFreqAdjusted = (float)FMDiscrim.FMDiscrimQuavedexFast((double)I, (double)Q);
+            float discriminatedFreqAdjusted = (float)FMDiscrim.FMDiscrimQuavedexFast(I, Q);
             
             //Apply low-pass filter time domain to remove H2'' in FM spectrum
             discriminatedFreqAdjusted = (float)postDiscrimFilter.Process(discriminatedFreqAdjusted);

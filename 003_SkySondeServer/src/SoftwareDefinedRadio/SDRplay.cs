@@ -296,7 +296,7 @@ namespace SkySonde_Server.SoftwareDefinedRadio
             {
                 ReportMessage?.Invoke("ADC overload corrected!");
             }
-            else if (gRdB < 0x80000000)
+            else if (gRdB < mir_sdr_GAIN_MESSAGE_START_ID)
             {
                 // The LNA gain-reduction to state table is known only for the band this class
                 // starts in. Any other band is reported and then ignored without updating the
